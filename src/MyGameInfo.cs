@@ -4,7 +4,6 @@ using UnityEngine.SceneManagement;
 using System.Collections.Generic;
 using System.Text;
 using SysRandom = System.Random;
-using UMENG;
 using UniRx;
 using EasyExcelGenerated;
 using EasyExcel;
@@ -192,6 +191,7 @@ public class MyGameInfo : Util.Singleton<MyGameInfo>
         set
         {
             PlayerPrefs.SetFloat("golds", value);
+            UpdateGrade(value);
             if (UpdataGolds != null)
                 UpdataGolds();
         }

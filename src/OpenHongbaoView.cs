@@ -1,6 +1,5 @@
 using UnityEngine;
 using FairyGUI;
-using EasyMobile;
 using DG.Tweening;
 using FUIFramework;
 

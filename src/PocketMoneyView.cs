@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using FairyGUI;
-using EasyMobile;
 using DG.Tweening;
 using FUIFramework;
 using EasyExcelGenerated;

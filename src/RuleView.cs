@@ -1,6 +1,5 @@
 using UnityEngine;
 using FairyGUI;
-using EasyMobile;
 using FUIFramework;
 
 /// <summary>

@@ -1,4 +1,3 @@
-using AndroidControl;
 using DG.Tweening;
 using UnityEngine;
 using Util;

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using FairyGUI;
-using EasyMobile;
 using FUIFramework;
 
 /// <summary>

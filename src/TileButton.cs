@@ -155,6 +155,11 @@ public class TileButton : MonoBehaviour {
         });
     }
 
+    /// <summary> Unity's collider message for a tap on this tile </summary>
+    void OnMouseUpAsButton() {
+        MouseUp();
+    }
+
     /// <summary> 鼠标点击 </summary>
     public void MouseUp() { 
         if (CanTouch) {

@@ -3,7 +3,6 @@ using DG.Tweening;
 using FUIFramework;
 using EasyExcelGenerated;
 using FairyGUI;
-using FairyGUI.Utils;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

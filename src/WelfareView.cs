@@ -5,10 +5,8 @@ using DG.Tweening;
 using FUIFramework;
 using UniRx;
 using UnityEngine;
-using DG.Tweening.Plugins;
 using EasyExcelGenerated;
 using FairyGUI;
-using FairyGUI.Utils;
 using Newtonsoft.Json;
 
 public class WelfareView : UiBase

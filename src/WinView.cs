@@ -1,6 +1,5 @@
 using DG.Tweening;
 using FairyGUI;
-using FairyGUI.Utils;
 using FUIFramework;
 using UnityEngine;
 

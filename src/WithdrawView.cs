@@ -5,7 +5,6 @@ using FairyGUI;
 using FUIFramework;
 using Util;
 using DG.Tweening;
-using UnityEngine.Events;
 using UniRx;
 
 public class WithdrawView : UiBase

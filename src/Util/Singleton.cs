@@ -1,0 +1,31 @@
+using UnityEngine;
+
+namespace Util
+{
+    /// <summary>
+    /// One component of T for the whole game: Instance finds it, or makes a GameObject named after T
+    /// holding it, kept across scene loads.
+    /// </summary>
+    public class Singleton<T> : MonoBehaviour where T : MonoBehaviour
+    {
+        private static T instance;
+
+        public static T Instance
+        {
+            get
+            {
+                if (instance == null)
+                {
+                    instance = FindObjectOfType<T>();
+                    if (instance == null)
+                    {
+                        GameObject obj = new GameObject(typeof(T).Name);
+                        DontDestroyOnLoad(obj);
+                        instance = obj.AddComponent<T>();
+                    }
+                }
+                return instance;
+            }
+        }
+    }
+}
