@@ -15,7 +15,6 @@ namespace UnityEngine
     {
         public Sprite sprite;
         public Color color = Color.white;
-        public bool flipX, flipY;
     }
 
     public class Texture : Object
@@ -39,18 +38,9 @@ namespace UnityEngine
             }
             return bytes != null && bytes.Length > 0;
         }
-        public byte[] EncodeToPNG() => data;
-        public void Apply() { }
     }
 
-    public class Sprite : Object
-    {
-        public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) =>
-            new Sprite { texture = texture, rect = rect, pivot = pivot, name = texture?.name ?? "" };
-    }
+    public class Sprite : Object { }
 
     public class TextAsset : Object
     {
@@ -64,7 +54,6 @@ namespace UnityEngine
 
     public class AudioClip : Object
     {
-        public float length { get; set; }
     }
 
     public class Collider2D : Behaviour
@@ -96,20 +85,10 @@ namespace UnityEngine
         internal override Vector2 Size => size;
     }
 
-    public class Rigidbody2D : Component
-    {
-        public bool isKinematic;
-        public float gravityScale = 1;
-        public Vector2 velocity;
-    }
-
     public class Camera : Behaviour
     {
         public bool orthographic = true;
         public float orthographicSize = 5;
-        public float fieldOfView = 60;
-        public Color backgroundColor = Color.black;
-        public float depth;
 
         public static Camera main => Engine.Live(typeof(Camera)).Cast<Camera>()
             .FirstOrDefault(c => c.on && (c.go.tag == "MainCamera" || c.go.name == "Main Camera"));
@@ -126,20 +105,12 @@ namespace UnityEngine
             Vector3 c = transform.position;
             return new Vector3((p.x - c.x) / Unit + Screen.width / 2f, (p.y - c.y) / Unit + Screen.height / 2f, p.z - c.z);
         }
-        public Vector3 ViewportToWorldPoint(Vector3 p) => ScreenToWorldPoint(new Vector3(p.x * Screen.width, p.y * Screen.height, p.z));
-        public Vector3 WorldToViewportPoint(Vector3 p)
-        {
-            Vector3 s = WorldToScreenPoint(p);
-            return new Vector3(s.x / Screen.width, s.y / Screen.height, s.z);
-        }
     }
 
     public class RectTransform : Transform
     {
         public Vector2 anchoredPosition;
         public Vector2 sizeDelta;
-        public Vector2 anchorMin = new Vector2(0.5f, 0.5f), anchorMax = new Vector2(0.5f, 0.5f), pivot = new Vector2(0.5f, 0.5f);
-        public Rect rect => new Rect(-sizeDelta.x * pivot.x, -sizeDelta.y * pivot.y, sizeDelta.x, sizeDelta.y);
     }
 }
 
@@ -152,7 +123,5 @@ namespace UnityEngine.UI
         public Color color = Color.white;
         public bool preserveAspect;
         public float fillAmount = 1;
-        public bool raycastTarget = true;
-        public RectTransform rectTransform => transform as RectTransform;
     }
 }

@@ -14,12 +14,8 @@ namespace UnityEngine
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float deltaTime => Engine.inFixed ? fixedDeltaTime : Frame * timeScale;
         public static float unscaledDeltaTime => Frame;
-        public static float smoothDeltaTime => deltaTime;
         public static float time => (float)(Engine.inFixed ? Engine.fixedTime : Engine.time);
-        public static float fixedTime => (float)Engine.fixedTime;
-        public static float unscaledTime => (float)Engine.unscaledTime;
         public static float realtimeSinceStartup => (float)Engine.unscaledTime;
-        public static float timeSinceLevelLoad => (float)(Engine.time - Engine.levelStart);
         public static int frameCount => Engine.frame;
     }
 
@@ -27,38 +23,18 @@ namespace UnityEngine
     {
         public static int width => 720;
         public static int height => 1280;
-        public static float dpi => 320;
-        public static int sleepTimeout { get; set; }
     }
-
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
 
     public static class Application
     {
         public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
         public static string persistentDataPath => EngineHost.SaveFolder;
-        public static string dataPath => AppContext.BaseDirectory;
-        public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
-        public static string temporaryCachePath => Path.GetTempPath();
-        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
-        public static bool isEditor => false;
-        public static bool isPlaying => true;
-        public static bool isMobilePlatform => false;
-        public static string version => "1.0";
-        public static string identifier => "com.example.game";
-        public static string productName => "Game";
         public static void Quit() { Debug.Log("Application.Quit"); EngineHost.QuitRequested = true; }
-        public static void OpenURL(string url) => Debug.Log("Application.OpenURL " + url);
     }
 
     public enum KeyCode
     {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        UpArrow = 273, DownArrow, RightArrow, LeftArrow, Menu = 319,
-        Mouse0 = 323, Mouse1, Mouse2
+        None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32
     }
 
     public static class Input
@@ -66,30 +42,15 @@ namespace UnityEngine
         internal static readonly HashSet<KeyCode> pressed = new HashSet<KeyCode>(), down = new HashSet<KeyCode>();
         public static bool multiTouchEnabled { get; set; } = true;
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
-        public static bool GetKey(KeyCode key) => down.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => false;
-        public static bool anyKeyDown => down.Count > 0;
         public static bool GetMouseButtonDown(int button) => false;
-        public static bool GetMouseButtonUp(int button) => false;
-        public static bool GetMouseButton(int button) => false;
-        public static Vector3 mousePosition => Vector3.zero;
-        public static int touchCount => 0;
     }
-
-    public enum LogType { Error, Assert, Warning, Log, Exception }
 
     public static class Debug
     {
         static void Write(string kind, object message) => Console.Error.WriteLine("[" + kind + "] " + (message ?? "Null"));
         public static void Log(object message) => Write("Log", message);
-        public static void Log(object message, Object context) => Write("Log", message);
         public static void LogWarning(object message) => Write("Warning", message);
-        public static void LogWarning(object message, Object context) => Write("Warning", message);
         public static void LogError(object message) => Write("Error", message);
-        public static void LogError(object message, Object context) => Write("Error", message);
-        public static void LogFormat(string format, params object[] args) => Write("Log", string.Format(format, args));
-        public static void LogWarningFormat(string format, params object[] args) => Write("Warning", string.Format(format, args));
-        public static void LogErrorFormat(string format, params object[] args) => Write("Error", string.Format(format, args));
         /// <summary>Logs with the stack and keeps it in EngineHost.Errors.</summary>
         public static void LogException(Exception e)
         {
@@ -97,7 +58,6 @@ namespace UnityEngine
             EngineHost.Errors.Add(e.ToString());
             if (EngineHost.Errors.Count > 20) EngineHost.Errors.RemoveAt(0);
         }
-        public static void Assert(bool condition, object message = null) { if (!condition) Write("Assert", message ?? "Assertion failed"); }
     }
 
     /// <summary>Kept in memory and written through to playerprefs.json in the save folder.</summary>

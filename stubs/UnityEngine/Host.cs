@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.ExceptionServices;
 
 namespace UnityEngine
 {
@@ -28,9 +29,8 @@ namespace UnityEngine
         public static void Boot(Action buildScene)
         {
             Engine.builder = buildScene;
-            Engine.RunInitMethods(RuntimeInitializeLoadType.BeforeSceneLoad);
             Engine.Build();
-            Engine.RunInitMethods(RuntimeInitializeLoadType.AfterSceneLoad);
+            Engine.RunInitMethods();
         }
         /// <summary>Runs frames of 1/60 s for that much time (stops early once Application.Quit was called).</summary>
         public static void Run(float seconds) => Frames((int)Math.Ceiling(seconds * 60 - 1e-4));
@@ -55,8 +55,9 @@ namespace UnityEngine
         /// <summary>Destroys every object without running frames, clears timers, time, input, prefs cache and errors.</summary>
         public static void Reset()
         {
+            // In creation order, so scene objects go before the services they call; again for any made meanwhile.
             for (int pass = 0; pass < 3 && Engine.objects.Any(o => !o.destroyed); pass++)
-                foreach (var go in Engine.objects.Where(o => !o.destroyed && o.tr.par is null).Reverse().ToList())
+                foreach (var go in Engine.objects.Where(o => !o.destroyed && o.tr.par is null).ToList())
                     Engine.DestroyNow(go);
             foreach (var go in Engine.objects) go.destroyed = true;
             Engine.Clear();
@@ -80,7 +81,7 @@ namespace UnityEngine
         static readonly HashSet<(Collider2D, Collider2D)> contacts = new HashSet<(Collider2D, Collider2D)>();
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         internal static int deferDepth, templateDepth, frame;
-        internal static double time, unscaledTime, fixedTime, levelStart;
+        internal static double time, unscaledTime, fixedTime;
         internal static bool inFixed, loadScene;
         internal static Action builder;
 
@@ -88,7 +89,7 @@ namespace UnityEngine
         {
             objects.Clear(); comps.Clear(); routines.Clear(); doomed.Clear(); pendingAwake.Clear(); contacts.Clear();
             deferDepth = frame = 0;
-            time = unscaledTime = fixedTime = levelStart = 0;
+            time = unscaledTime = fixedTime = 0;
             inFixed = loadScene = false;
         }
 
@@ -121,7 +122,8 @@ namespace UnityEngine
             }
             else
             {
-                c = (Component)Activator.CreateInstance(type, true);
+                try { c = (Component)Activator.CreateInstance(type, true); }
+                catch (TargetInvocationException e) { ExceptionDispatchInfo.Throw(e.InnerException); throw; }
                 c.go = go;
                 go.comps.Add(c);
             }
@@ -153,7 +155,7 @@ namespace UnityEngine
             try
             {
                 var r = m.Invoke(mb, m.GetParameters().Length == 1 ? new[] { arg } : null);
-                if (r is IEnumerator e) StartCoroutine(mb, e, name);
+                if (r is IEnumerator e) StartCoroutine(mb, e);
             }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
         }
@@ -218,7 +220,7 @@ namespace UnityEngine
                 if (!now)
                 {
                     if (mb.awoken && mb.on) Call(mb, "OnDisable");
-                    StopCoroutines(mb, c => true);
+                    StopCoroutines(mb);
                 }
                 else if (!mb.awoken) { if (deferDepth > 0) pendingAwake.Add(mb); else Awaken(mb); }
                 else if (mb.on) Call(mb, "OnEnable");
@@ -282,7 +284,7 @@ namespace UnityEngine
             {
                 if (active && mb.on) Call(mb, "OnDisable");
                 Call(mb, "OnDestroy");
-                StopCoroutines(mb, r => true);
+                StopCoroutines(mb);
             }
             c.destroyed = true;
         }
@@ -315,7 +317,7 @@ namespace UnityEngine
             GameObject Copy(GameObject s)
             {
                 var go = new GameObject(s.name, s.tr is RectTransform ? new[] { typeof(RectTransform) } : null)
-                { active = s.active, tag = s.tag, layer = s.layer };
+                { active = s.active, tag = s.tag };
                 map[s] = go;
                 go.tr.lp = s.tr.lp; go.tr.lr = s.tr.lr; go.tr.ls = s.tr.ls;
                 foreach (var c in s.comps)
@@ -380,7 +382,7 @@ namespace UnityEngine
         }
 
         // ---- coroutines ----
-        internal static Coroutine StartCoroutine(MonoBehaviour mb, IEnumerator e, string name)
+        internal static Coroutine StartCoroutine(MonoBehaviour mb, IEnumerator e)
         {
             if (e == null) return null;
             if (!mb.go.activeInHierarchy)
@@ -388,16 +390,16 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + mb.name + "' is inactive!");
                 return null;
             }
-            var c = new Coroutine { owner = mb, root = e, name = name };
+            var c = new Coroutine { owner = mb };
             c.stack.Push(e);
             routines.Add(c);
             Step(c);
             return c;
         }
 
-        internal static void StopCoroutines(MonoBehaviour mb, Func<Coroutine, bool> which)
+        internal static void StopCoroutines(MonoBehaviour mb)
         {
-            foreach (var c in routines) if (c.owner == (object)mb && which(c)) c.done = true;
+            foreach (var c in routines) if (c.owner == (object)mb) c.done = true;
         }
 
         static void Step(Coroutine c)
@@ -515,7 +517,6 @@ namespace UnityEngine
         // ---- scene ----
         internal static void Build()
         {
-            levelStart = time;
             deferDepth++;
             try { builder?.Invoke(); }
             catch (Exception e) { Debug.LogException(e); }
@@ -530,7 +531,7 @@ namespace UnityEngine
             Build();
         }
 
-        internal static void RunInitMethods(RuntimeInitializeLoadType when)
+        internal static void RunInitMethods()
         {
             string engine = typeof(Object).Assembly.GetName().Name;
             bool UsesEngine(Assembly a) => a.GetReferencedAssemblies().Any(n => n.Name == engine);
@@ -542,7 +543,7 @@ namespace UnityEngine
                 .Where(UsesEngine)
                 .SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null); } })
                 .SelectMany(t => t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                .Where(m => m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>()?.loadType == when).ToList();
+                .Where(m => m.IsDefined(typeof(RuntimeInitializeOnLoadMethodAttribute))).ToList();
             foreach (var m in found)
             {
                 try { m.Invoke(null, null); }

@@ -12,21 +12,15 @@ namespace UnityEngine.Networking
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(15) };
 
         public string url { get; set; }
-        public string method { get; set; } = "GET";
         public DownloadHandler downloadHandler { get; set; }
         public long responseCode { get; private set; }
         public string error { get; private set; }
         public bool isNetworkError { get; private set; }
         public bool isHttpError { get; private set; }
-        public bool isDone { get; private set; }
-        public int timeout { get; set; }
 
         public UnityWebRequest() { }
         public UnityWebRequest(string url) { this.url = url; }
-        public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
         public static UnityWebRequest Get(string url) => new UnityWebRequest(url) { downloadHandler = new DownloadHandlerBuffer() };
-
-        public void SetRequestHeader(string name, string value) { }
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
@@ -37,8 +31,7 @@ namespace UnityEngine.Networking
                 if (uri.IsFile) data = File.ReadAllBytes(uri.LocalPath);
                 else
                 {
-                    using var msg = new HttpRequestMessage(new HttpMethod(method), uri);
-                    using var res = client.Send(msg);
+                    using var res = client.Send(new HttpRequestMessage(HttpMethod.Get, uri));
                     responseCode = (long)res.StatusCode;
                     data = res.Content.ReadAsByteArrayAsync().GetAwaiter().GetResult();
                     if (responseCode >= 400) { isHttpError = true; error = "HTTP/1.1 " + responseCode + " " + res.ReasonPhrase; }
@@ -51,7 +44,6 @@ namespace UnityEngine.Networking
                 isNetworkError = true;
                 error = e.InnerException?.Message ?? e.Message;
             }
-            isDone = true;
             return new UnityWebRequestAsyncOperation { webRequest = this };
         }
 
@@ -63,13 +55,11 @@ namespace UnityEngine.Networking
         public UnityWebRequest webRequest { get; internal set; }
     }
 
-    public class DownloadHandler : IDisposable
+    public class DownloadHandler
     {
         public byte[] data { get; private set; }
         public string text => data == null ? null : Encoding.UTF8.GetString(data);
-        public bool isDone => data != null;
         internal virtual void Receive(byte[] bytes) => data = bytes;
-        public void Dispose() { }
     }
 
     public class DownloadHandlerBuffer : DownloadHandler { }
@@ -87,6 +77,5 @@ namespace UnityEngine.Networking
             texture = new Texture2D(1, 1);
             texture.LoadImage(bytes);
         }
-        public static Texture2D GetContent(UnityWebRequest www) => (www.downloadHandler as DownloadHandlerTexture)?.texture;
     }
 }

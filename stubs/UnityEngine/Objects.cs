@@ -14,7 +14,6 @@ namespace UnityEngine
         [NonSerialized] string objName = "";
 
         public virtual string name { get => objName; set => objName = value; }
-        public int GetInstanceID() => id;
         public override string ToString() => name + " (" + GetType().FullName + ")";
 
         // A destroyed object compares equal to null, as in Unity.
@@ -32,7 +31,6 @@ namespace UnityEngine
 
         public static void Destroy(Object obj) => Engine.Destroy(obj, 0);
         public static void Destroy(Object obj, float t) => Engine.Destroy(obj, t);
-        public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
@@ -59,7 +57,6 @@ namespace UnityEngine
         [NonSerialized] internal readonly List<Component> comps = new List<Component>();
         [NonSerialized] internal bool active = true, inScene, keep;
         public string tag = "Untagged";
-        public int layer;
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, null) { }
@@ -79,7 +76,6 @@ namespace UnityEngine
         public bool activeSelf => active;
         public bool activeInHierarchy => active && (tr.par is null || tr.par.go.activeInHierarchy);
         public void SetActive(bool value) => Engine.SetActive(this, value);
-        public bool CompareTag(string t) => tag == t;
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
         public Component AddComponent(Type type) => Engine.AddComponent(this, type);
@@ -98,12 +94,6 @@ namespace UnityEngine
             }
             Walk(this);
             return list.ToArray();
-        }
-        public T GetComponentInParent<T>()
-        {
-            for (var t = tr; t != null; t = t.par)
-                if (t.go.GetComponent<T>() is T c && c != null) return c;
-            return default;
         }
 
         /// <summary>An active scene object by name, or by path "root/child".</summary>
@@ -126,17 +116,13 @@ namespace UnityEngine
         public GameObject gameObject => go;
         public Transform transform => go.tr;
         public override string name { get => go.name; set => go.name = value; }
-        public string tag { get => go.tag; set => go.tag = value; }
-        public bool CompareTag(string t) => go.tag == t;
         public T GetComponent<T>() => go.GetComponent<T>();
         public Component GetComponent(Type type) => go.GetComponent(type);
-        public T[] GetComponents<T>() => go.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
-        public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
     }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         [NonSerialized] internal Transform par;
         [NonSerialized] internal readonly List<Transform> kids = new List<Transform>();
@@ -168,8 +154,6 @@ namespace UnityEngine
             return new Vector3(Div(v.x, ls.x), Div(v.y, ls.y), Div(v.z, ls.z));
         }
         internal static float Div(float a, float b) => b == 0 ? 0 : a / b;
-        public void Translate(Vector3 d) => position += d;
-        public void Rotate(Vector3 euler) => lr = lr * Quaternion.Euler(euler);
 
         public Transform parent { get => par; set => SetParent(value, true); }
         public void SetParent(Transform p) => SetParent(p, true);
@@ -177,7 +161,6 @@ namespace UnityEngine
         public Transform root { get { var t = this; while (t.par != null) t = t.par; return t; } }
         public int childCount => kids.Count;
         public Transform GetChild(int index) => kids[index];
-        public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.par) if (t == p) return true; return false; }
 
         /// <summary>A child by name or path "a/b" (inactive ones too).</summary>
         public Transform Find(string path)
@@ -188,12 +171,7 @@ namespace UnityEngine
             return t;
         }
 
-        List<Transform> Siblings => par?.kids ?? new List<Transform>();
-        public int GetSiblingIndex() => Siblings.IndexOf(this);
-        public void SetSiblingIndex(int i) { var s = Siblings; if (s.Remove(this)) s.Insert(Math.Clamp(i, 0, s.Count), this); }
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-        public IEnumerator GetEnumerator() => kids.ToList().GetEnumerator();
+        public void SetAsLastSibling() { if (par != null && par.kids.Remove(this)) par.kids.Add(this); }
     }
 
     public class Behaviour : Component
@@ -207,30 +185,17 @@ namespace UnityEngine
     {
         [NonSerialized] internal bool awoken, started;
 
-        public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine, null);
+        public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
         public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
         public Coroutine StartCoroutine(string methodName, object value)
         {
             var m = Engine.FindMethod(GetType(), methodName);
             if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
             var e = m.Invoke(this, m.GetParameters().Length == 1 ? new[] { value } : null) as IEnumerator;
-            return Engine.StartCoroutine(this, e, methodName);
+            return Engine.StartCoroutine(this, e);
         }
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-        public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutines(this, c => c.root == routine);
-        public void StopCoroutine(string methodName) => Engine.StopCoroutines(this, c => c.name == methodName);
-        public void StopAllCoroutines() => Engine.StopCoroutines(this, c => true);
-
-        public void Invoke(string methodName, float time) => Engine.StartCoroutine(this, InvokeLater(methodName, time), "Invoke:" + methodName);
-        IEnumerator InvokeLater(string methodName, float time)
-        {
-            yield return new WaitForSeconds(time);
-            Engine.Call(this, methodName);
-        }
-        public void CancelInvoke() => Engine.StopCoroutines(this, c => c.name != null && c.name.StartsWith("Invoke:"));
-        public void CancelInvoke(string methodName) => StopCoroutine("Invoke:" + methodName);
-
-        public static void print(object message) => Debug.Log(message);
+        public void StopAllCoroutines() => Engine.StopCoroutines(this);
     }
 
     public class YieldInstruction { }
@@ -238,8 +203,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
-        internal IEnumerator root;
-        internal string name;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object wait;
         internal double until;
@@ -253,66 +216,17 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
-
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone => true;
-        public float progress => 1;
-        public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
-    }
-
-    /// <summary>A yield that waits while keepWaiting (run as a nested enumerator, as in Unity).</summary>
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current => null;
-        public bool MoveNext() => keepWaiting;
-        public void Reset() { }
-    }
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => !predicate();
-    }
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => predicate();
-    }
-    public sealed class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        readonly float end;
-        public WaitForSecondsRealtime(float time) { end = Time.realtimeSinceStartup + time; }
-        public override bool keepWaiting => Time.realtimeSinceStartup < end;
     }
 
     // Inspector and start-up attributes.
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
-    public class PropertyAttribute : Attribute { }
-    public sealed class HeaderAttribute : PropertyAttribute { public HeaderAttribute(string header) { } }
-    public sealed class TooltipAttribute : PropertyAttribute { public TooltipAttribute(string tooltip) { } }
-    public sealed class SpaceAttribute : PropertyAttribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
-    public sealed class RangeAttribute : PropertyAttribute { public RangeAttribute(float min, float max) { } }
-    public sealed class TextAreaAttribute : PropertyAttribute { public TextAreaAttribute() { } public TextAreaAttribute(int min, int max) { } }
-    public sealed class MultilineAttribute : PropertyAttribute { public MultilineAttribute() { } public MultilineAttribute(int lines) { } }
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-    public sealed class RequireComponent : Attribute { public RequireComponent(Type type) { } }
-    public sealed class DisallowMultipleComponent : Attribute { }
-    public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
-    public sealed class ExecuteInEditMode : Attribute { }
-    public sealed class ContextMenu : Attribute { public ContextMenu(string itemName) { } }
+    public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
+    public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
+    public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
 
-    public enum RuntimeInitializeLoadType { AfterSceneLoad, BeforeSceneLoad }
-    [AttributeUsage(AttributeTargets.Method)]
-    public sealed class RuntimeInitializeOnLoadMethodAttribute : Attribute
-    {
-        public RuntimeInitializeLoadType loadType { get; }
-        public RuntimeInitializeOnLoadMethodAttribute() { }
-        public RuntimeInitializeOnLoadMethodAttribute(RuntimeInitializeLoadType loadType) { this.loadType = loadType; }
-    }
+    [AttributeUsage(AttributeTargets.Method)] public sealed class RuntimeInitializeOnLoadMethodAttribute : Attribute { }
 }

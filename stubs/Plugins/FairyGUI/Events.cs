@@ -32,8 +32,6 @@ namespace FairyGUI
         // As in FairyGUI, adding the same delegate twice keeps one copy.
         public void Add(EventCallback0 callback) { _callback0 -= callback; _callback0 += callback; }
         public void Add(EventCallback1 callback) { _callback1 -= callback; _callback1 += callback; }
-        public void Remove(EventCallback0 callback) { _callback0 -= callback; }
-        public void Remove(EventCallback1 callback) { _callback1 -= callback; }
         public void Set(EventCallback0 callback) { Clear(); Add(callback); }
         public void Set(EventCallback1 callback) { Clear(); Add(callback); }
         public void Clear() { _callback0 = null; _callback1 = null; }

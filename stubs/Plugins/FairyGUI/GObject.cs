@@ -8,7 +8,6 @@ namespace FairyGUI
     public class GObject
     {
         public string name = "";
-        public object data;
         public float x, y, width, height, rotation, pivotX, pivotY;
         public float scaleX = 1, scaleY = 1, alpha = 1;
         public bool pivotAsAnchor;

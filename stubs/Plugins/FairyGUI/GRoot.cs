@@ -179,8 +179,6 @@ namespace FairyGUI
             }
         }
 
-        internal List<GTweener> tweens { get { return _tweens; } }
-
         internal void Add(GTweener tweener)
         {
             _tweens.Add(tweener);

@@ -22,7 +22,6 @@ namespace FairyGUI
     {
         public GameObject wrapTarget { get; private set; }
 
-        public GoWrapper() { }
         public GoWrapper(GameObject go) { wrapTarget = go; }
     }
 
@@ -75,8 +74,6 @@ namespace FairyGUI
 
     public enum RelationType
     {
-        Width,
-        Height,
         Size
     }
 }

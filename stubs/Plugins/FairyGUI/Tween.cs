@@ -7,10 +7,8 @@ namespace FairyGUI
     public enum EaseType
     {
         Linear,
-        SineIn, SineOut, SineInOut,
         QuadIn, QuadOut, QuadInOut,
-        CubicIn, CubicOut, CubicInOut,
-        BackIn, BackOut, BackInOut
+        BackIn, BackOut
     }
 
     public delegate void GTweenCallback();
@@ -18,7 +16,7 @@ namespace FairyGUI
 
     public class TweenValue
     {
-        public float x, y, z, w;
+        public float x, y;
         public double d;
 
         public Vector2 vec2
@@ -27,18 +25,10 @@ namespace FairyGUI
             set { x = value.x; y = value.y; }
         }
 
-        public Vector3 vec3
-        {
-            get { return new Vector3(x, y, z); }
-            set { x = value.x; y = value.y; z = value.z; }
-        }
-
         internal void Lerp(TweenValue a, TweenValue b, float k)
         {
             x = a.x + (b.x - a.x) * k;
             y = a.y + (b.y - a.y) * k;
-            z = a.z + (b.z - a.z) * k;
-            w = a.w + (b.w - a.w) * k;
             d = a.d + (b.d - a.d) * k;
         }
     }
@@ -68,14 +58,6 @@ namespace FairyGUI
             t.endValue.d = endValue;
             return t.Begin();
         }
-
-        /// <summary>Kills the running tweens whose target is the object.</summary>
-        public static void Kill(object target, bool complete = false)
-        {
-            foreach (GTweener t in StageEngine.inst.tweens.ToArray())
-                if (t.target == target)
-                    t.Kill(complete);
-        }
     }
 
     public class GTweener
@@ -85,7 +67,7 @@ namespace FairyGUI
         EaseType _ease = EaseType.QuadOut;
         Action<GTweener> _apply;
         GTweenCallback _onUpdate, _onComplete;
-        GTweenCallback1 _onUpdate1, _onComplete1;
+        GTweenCallback1 _onUpdate1;
 
         public TweenValue startValue { get; } = new TweenValue();
         public TweenValue endValue { get; } = new TweenValue();
@@ -114,13 +96,11 @@ namespace FairyGUI
             return this;
         }
 
-        public GTweener SetTarget(object target) { this.target = target; return this; }
         public GTweener SetEase(EaseType ease) { _ease = ease; return this; }
         public GTweener SetDelay(float delay) { _delay = delay; return this; }
         public GTweener OnUpdate(GTweenCallback callback) { _onUpdate = callback; return this; }
         public GTweener OnUpdate(GTweenCallback1 callback) { _onUpdate1 = callback; return this; }
         public GTweener OnComplete(GTweenCallback callback) { _onComplete = callback; return this; }
-        public GTweener OnComplete(GTweenCallback1 callback) { _onComplete1 = callback; return this; }
 
         /// <summary>Stops it; with complete, it first jumps to the end and calls OnComplete.</summary>
         public void Kill(bool complete = false)
@@ -158,8 +138,6 @@ namespace FairyGUI
         {
             killed = true;
             Set(1);
-            if (_onComplete1 != null)
-                _onComplete1(this);
             if (_onComplete != null)
                 _onComplete();
         }
@@ -177,26 +155,14 @@ namespace FairyGUI
 
         static float Ease(EaseType ease, float t)
         {
-            const float s = 1.70158f, s2 = s * 1.525f;
+            const float s = 1.70158f;
             switch (ease)
             {
                 case EaseType.Linear: return t;
-                case EaseType.SineIn: return 1 - Mathf.Cos(t * Mathf.PI / 2);
-                case EaseType.SineOut: return Mathf.Sin(t * Mathf.PI / 2);
-                case EaseType.SineInOut: return -0.5f * (Mathf.Cos(Mathf.PI * t) - 1);
                 case EaseType.QuadIn: return t * t;
                 case EaseType.QuadInOut: return t < 0.5f ? 2 * t * t : 1 - 2 * (1 - t) * (1 - t);
-                case EaseType.CubicIn: return t * t * t;
-                case EaseType.CubicOut: t -= 1; return t * t * t + 1;
-                case EaseType.CubicInOut: return t < 0.5f ? 4 * t * t * t : 1 - 4 * (1 - t) * (1 - t) * (1 - t);
                 case EaseType.BackIn: return t * t * ((s + 1) * t - s);
                 case EaseType.BackOut: t -= 1; return t * t * ((s + 1) * t + s) + 1;
-                case EaseType.BackInOut:
-                    t *= 2;
-                    if (t < 1)
-                        return 0.5f * t * t * ((s2 + 1) * t - s2);
-                    t -= 2;
-                    return 0.5f * (t * t * ((s2 + 1) * t + s2) + 2);
                 default: return t * (2 - t); // QuadOut, FairyGUI's default
             }
         }

@@ -152,7 +152,7 @@ namespace FairyGUI
                         com.Controllers.Add(new Controller { name = n, parent = com, pageCount = (int)Num((string)c.Attribute("pages") ?? "2") });
                         break;
                     case "transition":
-                        com.Transitions.Add(new Transition { name = n, owner = com, duration = Num((string)c.Attribute("duration") ?? "0") });
+                        com.Transitions.Add(new Transition { name = n, duration = Num((string)c.Attribute("duration") ?? "0") });
                         break;
                     default:
                         GObject child = Build(c, false);

@@ -10,7 +10,6 @@ namespace FairyGUI
 
     public class GImage : GObject
     {
-        public Color color = Color.white;
         public float fillAmount = 1;
     }
 
@@ -46,7 +45,6 @@ namespace FairyGUI
     public class GButton : GComponent
     {
         string _title, _icon;
-        public bool selected;
 
         /// <summary>Also sets the text of a child named "title".</summary>
         public string title
@@ -168,7 +166,6 @@ namespace FairyGUI
         public string name;
         public GComponent parent { get; internal set; }
         public int pageCount { get; internal set; }
-        public int previousIndex { get; private set; }
 
         public EventListener onChanged { get { return _onChanged ?? (_onChanged = new EventListener(this, "onChanged")); } }
 
@@ -182,7 +179,6 @@ namespace FairyGUI
                     throw new ArgumentOutOfRangeException("selectedIndex", value, "controller '" + name + "' has " + pageCount + " pages");
                 if (value == _selectedIndex)
                     return;
-                previousIndex = _selectedIndex;
                 _selectedIndex = value;
                 if (_onChanged != null)
                     _onChanged.Call();
@@ -200,7 +196,6 @@ namespace FairyGUI
 
         public string name;
         public float duration;
-        public GComponent owner { get; internal set; }
         public bool playing { get; private set; }
 
         public void Play()
