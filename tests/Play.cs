@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Reflection.Emit;
 using FairyGUI;
 using FUIFramework;
 using UnityEngine;
@@ -55,7 +56,14 @@ public static class Play
                 if (!field.IsLiteral && !field.IsInitOnly)
                     field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
             if (type.TypeInitializer != null)
-                type.TypeInitializer.Invoke(null, null);
+            {
+                // Reflection runs a type initializer only once; a call from generated code runs it again.
+                DynamicMethod rerun = new DynamicMethod("cctor", null, Type.EmptyTypes, type.Module, true);
+                ILGenerator il = rerun.GetILGenerator();
+                il.Emit(OpCodes.Call, type.TypeInitializer);
+                il.Emit(OpCodes.Ret);
+                ((Action)rerun.CreateDelegate(typeof(Action)))();
+            }
         }
     }
 
