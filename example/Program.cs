@@ -105,7 +105,10 @@ public static class Program
                 obj = com == null ? null : int.TryParse(part, out index)
                     ? (index < com.numChildren ? com.GetChildAt(index) : null) : com.GetChild(part);
             }
-            if (obj != null && obj.shown && obj.touchable)
+            bool touchable = obj != null && obj.shown;
+            for (GObject o = obj; touchable && o != null; o = o.parent)
+                touchable = o.touchable;
+            if (touchable)
                 return obj;
         }
         return null;
