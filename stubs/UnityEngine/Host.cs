@@ -451,6 +451,7 @@ namespace UnityEngine
 
         internal static void Frame()
         {
+            Reap(); // destroys asked for between frames (host clicks, taps) end the frame they belong to
             frame++;
             unscaledTime += Time.Frame;
             time += Time.Frame * Time.timeScale;
@@ -474,16 +475,21 @@ namespace UnityEngine
             foreach (var mb in Running()) if (Runs(mb)) Call(mb, "LateUpdate");
             RunRoutines(true);
 
+            Reap();
+            if (loadScene) LoadScene();
+            Input.down.Clear();
+            objects.RemoveAll(o => o.destroyed);
+            comps.RemoveAll(c => c.destroyed);
+        }
+
+        static void Reap()
+        {
             while (doomed.Any(d => d.due <= time + 1e-9))
             {
                 var due = doomed.Where(d => d.due <= time + 1e-9).ToList();
                 doomed.RemoveAll(d => d.due <= time + 1e-9);
                 foreach (var d in due) DestroyNow(d.obj);
             }
-            if (loadScene) LoadScene();
-            Input.down.Clear();
-            objects.RemoveAll(o => o.destroyed);
-            comps.RemoveAll(c => c.destroyed);
         }
 
         /// <summary>Trigger enter/exit between overlapping enabled box colliders on active objects.</summary>

@@ -1,0 +1,198 @@
+using System.Linq;
+using FairyGUI;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Plays the board as a player: taps open (bright, not yet removed) tiles in pairs.</summary>
+static class Board
+{
+    public static TileButton[] Open()
+    {
+        return Object.FindObjectsOfType<TileButton>().Where(t => !t.isGray && t.GetComponent<BoxCollider2D>().enabled).ToArray();
+    }
+
+    /// <summary>Taps two open tiles of one type the filter lets through, then lets the pair fly; false if none.</summary>
+    public static bool TapPair(System.Func<int, bool> type)
+    {
+        var pair = Open().Where(t => type(t.type)).GroupBy(t => t.type).FirstOrDefault(g => g.Count() > 1);
+        if (pair == null)
+            return false;
+        foreach (TileButton tile in pair.Take(2))
+        {
+            Assert.True(EngineHost.Tap(tile.transform.position));
+            EngineHost.Frames(1);
+        }
+        Play.Wait(1.2f);
+        return true;
+    }
+
+    /// <summary>A new player clears level 1 (waiting out a reshuffle) and faces the win's red packet.</summary>
+    public static void WinFirstLevel()
+    {
+        Play.NewPlayer();
+        Play.Click("btnClose");
+        for (int tries = 0; Open().Length > 0 && tries < 3; tries++)
+            while (TapPair(t => true))
+                tries = 0;
+        Assert.Equal("OpenHongbaoView", Play.Top);
+    }
+
+    /// <summary>Then takes the free packet and goes on to level 2.</summary>
+    public static void TakeFirstPacket()
+    {
+        WinFirstLevel();
+        Play.Click("btnOpen");
+        Play.Click("btnGet");
+        Play.Wait(1);
+        Assert.Equal(2, MyGameInfo.Instance.currLevel);
+    }
+
+    public static GObject Item(string window, string list, int index, string child)
+    {
+        return Play.Get(window, list).asCom.GetChildAt(index).asCom.GetChild(child);
+    }
+
+    /// <summary>The text of the newest tip on screen, or null.</summary>
+    public static string Tip()
+    {
+        GObject tip = GRoot.inst.GetChildren().LastOrDefault(c => c.name == "TipView");
+        return tip == null ? null : tip.asCom.GetChild("txt").text;
+    }
+}
+
+public class RedPacketTests
+{
+    static MyGameInfo Info { get { return MyGameInfo.Instance; } }
+
+    static bool Shown(string path)
+    {
+        return Play.Get("OpenHongbaoView", path).visible;
+    }
+
+    [Fact]
+    public void FirstWinOpensTheFreePacketAndFourClosesBringTheBreakOffer()
+    {
+        Board.WinFirstLevel();
+        Play.Wait(2);
+        Assert.True(Shown("groupNew"));
+        Assert.False(Shown("groupClose"));
+        int videos = Info.AllVideo;
+
+        Play.Click("btnOpen");
+        Play.Wait(1);
+        Assert.Equal("66.66元已存入", Play.Get("ObtainView", "txtGet2").text);
+        Assert.Equal(66.66f, Info.Golds);
+        Assert.Equal(videos, Info.AllVideo);
+        Assert.Equal(1, Info.currHBID);
+        Play.Click("btnGet");
+        Play.Wait(1);
+
+        for (int i = 0; i < 4; i++)
+        {
+            EngineHost.Pause();
+            EngineHost.Resume();
+            Play.Wait(1.6f);
+            Assert.True(Shown("groupOther"));
+            Assert.True(Shown("groupClose"));
+            Play.Click("btnClose");
+            Assert.DoesNotContain("OpenHongbaoView", Play.Windows);
+        }
+        EngineHost.Pause();
+        EngineHost.Resume();
+        Assert.True(Shown("groupPB"));
+        Assert.Equal("18.88元", Play.Get("OpenHongbaoView", "txtGold").text);
+        Assert.Equal("当前拥有红包：66.66元", Play.Get("OpenHongbaoView", "txtHave").text);
+
+        Play.Click("btnGet");
+        Assert.Equal("ObtainView", Play.Top);
+        Assert.Equal(66.66f + 18.88f, Info.Golds, 3);
+        Assert.Equal(2, Info.currHBID);
+        Assert.Equal(0, Info.closeNum);
+        Play.NoErrors();
+    }
+
+    /// <summary>In level 2, clears other pairs until the red pair is open; false if it would end the level.</summary>
+    static bool RedPairOpenBeforeTheLastPair()
+    {
+        Board.TakeFirstPacket();
+        while (Board.Open().Count(t => t.type == 0) < 2 && Board.TapPair(t => t != 0)) { }
+        return Board.Open().Count(t => t.type == 0) == 2
+            && Object.FindObjectsOfType<TileButton>().Count(t => t.GetComponent<BoxCollider2D>().enabled) > 2;
+    }
+
+    [Fact]
+    public void RedTilePairOpensAPacketThatPaysAfterAVideo()
+    {
+        Assert.True(Enumerable.Range(0, 5).Any(_ => RedPairOpenBeforeTheLastPair()));
+        Assert.True(Board.TapPair(t => t == 0));
+
+        Assert.Equal("OpenHongbaoView", Play.Top);
+        Assert.Equal(5, Info.currHongbaoType);
+        Assert.False(TileButton.CanTouch);
+        int videos = Info.AllVideo;
+        Play.Click("btnOpen");
+
+        Assert.Equal("ObtainView", Play.Top);
+        Assert.Equal(videos + 1, Info.AllVideo);
+        float paid = Info.Golds - 66.66f;
+        Assert.InRange(paid, 0.999f, 3.001f);
+        Assert.Equal(Info.currHongbao, paid, 3);
+        Assert.True(TileButton.CanTouch);
+        Play.NoErrors();
+    }
+
+    [Fact]
+    public void TimedRedPacketPaysThenWaitsSixtySeconds()
+    {
+        Play.NewPlayer();
+        Play.Click("btnClose");
+        Assert.True(Play.Get("GameView", "canGet").visible);
+
+        Play.Click("btnCountTime");
+        Assert.Equal("ObtainView", Play.Top);
+        Assert.Equal(7, Info.currHongbaoType);
+        Assert.InRange(Info.Golds, 0.999f, 3.001f);
+        Play.Click("btnGet");
+        Play.Wait(1);
+        Assert.False(Play.Get("GameView", "canGet").visible);
+        Assert.StartsWith("00:5", Play.Get("GameView", "txtCountTime").text);
+
+        float golds = Info.Golds;
+        Play.Click("btnCountTime");
+        Assert.Equal("还需稍等片刻才能领取红包哦。", Board.Tip());
+        Assert.Equal("GameView", Play.Top);
+
+        Play.Wait(59);
+        Assert.True(Play.Get("GameView", "canGet").visible);
+        Play.Click("btnCountTime");
+        Assert.Equal("ObtainView", Play.Top);
+        Assert.True(Info.Golds > golds);
+        Play.NoErrors();
+    }
+
+    [Fact]
+    public void ReturnFromBackgroundOffersATypeFourPacket()
+    {
+        Play.NewPlayer();
+        Play.Click("btnClose");
+        Play.Wait(5);
+        EngineHost.Pause();
+        EngineHost.Resume();
+        Assert.Equal("GameView", Play.Top);
+
+        Play.Click("btnCountTime");
+        Play.Click("btnGet");
+        float golds = Info.Golds;
+        EngineHost.Pause();
+        EngineHost.Resume();
+        Assert.Equal("OpenHongbaoView", Play.Top);
+        Assert.Equal(4, Info.currHongbaoType);
+        Assert.True(Shown("groupOther"));
+
+        Play.Click("btnOpen");
+        Assert.Equal("ObtainView", Play.Top);
+        Assert.Equal(1, Info.currHBID);
+        Assert.InRange(Info.Golds - golds, 0.999f, 3.001f);
+        Play.NoErrors();
+    }
+}
