@@ -114,14 +114,18 @@ public static class Program
         return null;
     }
 
-    /// <summary>The open windows, top first, with their visible objects, texts, states and controller pages.</summary>
+    /// <summary>The open windows and tips, top first, with their visible objects, texts, states and controller pages.</summary>
     public static string Screen()
     {
         StringBuilder text = new StringBuilder();
-        foreach (Window window in GRoot.inst.Windows)
+        for (int i = GRoot.inst.numChildren - 1; i >= 0; i--)
         {
-            text.AppendLine("== " + window.name);
-            Describe(window.contentPane, 1, text);
+            GObject top = GRoot.inst.GetChildAt(i);
+            text.AppendLine("== " + top.name);
+            if (top is Window)
+                Describe(((Window)top).contentPane, 1, text);
+            else if (top is GComponent)
+                Describe((GComponent)top, 1, text);
         }
         return text.ToString();
     }
