@@ -9,7 +9,7 @@ public class LevelTests
 {
     internal static TileButton[] Tiles => UnityEngine.Object.FindObjectsOfType<TileButton>();
 
-    static TileButton[] Open => Tiles.Where(t => !t.isGray && t.GetComponent<BoxCollider2D>().enabled).ToArray();
+    static TileButton[] Open => Board.Open();
 
     static TileButton At(float x, float y) => Tiles.Single(t => Math.Abs(t.transform.position.x - x) < 0.01f && Math.Abs(t.transform.position.y - y) < 0.01f);
 
@@ -21,19 +21,7 @@ public class LevelTests
     static double TimeLeft => Game("proTime").asProgress.value;
 
     /// <summary>Taps two open tiles of one type (red-packet type 0 last) and waits out the flight; false when no pair is open.</summary>
-    internal static bool TapOpenPair(float wait = 1.6f)
-    {
-        var pair = Open.GroupBy(t => t.type).Where(g => g.Count() > 1).OrderBy(g => g.Key == 0).FirstOrDefault();
-        if (pair == null)
-            return false;
-        foreach (TileButton tile in pair.Take(2).ToList())
-        {
-            Assert.True(EngineHost.Tap(tile.transform.position));
-            EngineHost.Frames(1);
-        }
-        Play.Wait(wait);
-        return true;
-    }
+    internal static bool TapOpenPair(float wait = 1.6f) => Board.TapPair(t => true, wait);
 
     /// <summary>Removes pairs until the board is won, giving up a mid-level red packet.</summary>
     static void ClearBoard()
