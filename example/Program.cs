@@ -42,7 +42,7 @@ public static class Program
         {
             case "wait":
                 EngineHost.Run(Number(words[1]));
-                Console.WriteLine("windows: " + string.Join(", ", GRoot.inst.Windows.ConvertAll(w => w.name)));
+                Console.WriteLine("windows: " + OpenWindows());
                 break;
             case "screen":
                 Console.Write(Screen());
@@ -56,7 +56,7 @@ public static class Program
                 }
                 target.FireClick();
                 EngineHost.Frames(1);
-                Console.WriteLine("clicked " + words[1] + "; windows: " + string.Join(", ", GRoot.inst.Windows.ConvertAll(w => w.name)));
+                Console.WriteLine("clicked " + words[1] + "; windows: " + OpenWindows());
                 break;
             case "tiles":
                 foreach (TileButton tile in UnityEngine.Object.FindObjectsOfType<TileButton>())
@@ -71,7 +71,7 @@ public static class Program
             case "key":
                 EngineHost.PressKey(KeyCode.Escape);
                 EngineHost.Frames(1);
-                Console.WriteLine("windows: " + string.Join(", ", GRoot.inst.Windows.ConvertAll(w => w.name)));
+                Console.WriteLine("windows: " + OpenWindows());
                 break;
             case "pause":
                 EngineHost.Pause();
@@ -79,7 +79,7 @@ public static class Program
             case "resume":
                 EngineHost.Resume();
                 EngineHost.Frames(1);
-                Console.WriteLine("windows: " + string.Join(", ", GRoot.inst.Windows.ConvertAll(w => w.name)));
+                Console.WriteLine("windows: " + OpenWindows());
                 break;
             case "quit":
                 return false;
@@ -90,6 +90,11 @@ public static class Program
         if (EngineHost.QuitRequested)
             Console.WriteLine("the game quit");
         return true;
+    }
+
+    static string OpenWindows()
+    {
+        return string.Join(", ", GRoot.inst.Windows.ConvertAll(w => w.name));
     }
 
     /// <summary>The visible, touchable object at PATH (names, or item indexes, split by '/') in the topmost window holding it.</summary>
