@@ -45,7 +45,6 @@ public class ShareRedSchduleData : Util.Singleton<ShareRedSchduleData>
         {
             mCommonData = new CommonData();
         }
-        DateTime savedUpdateTime = EnterGameTime;
         if (mCommonData.MDaydata == null)
         {
             mCommonData.MDaydata = new DayData();
@@ -57,7 +56,6 @@ public class ShareRedSchduleData : Util.Singleton<ShareRedSchduleData>
         {
             var lastUpdateTime = mCommonData.MDaydata.LastUpdateTime;
             Debug.Log("lastUpdateTime:" + lastUpdateTime);
-            savedUpdateTime = lastUpdateTime;
             // The day counts as new when the year, month or day number is larger than at the last
             // update, so a rollback of the clock never triggers a reset.
             if (EnterGameTime.Year - lastUpdateTime.Year > 0 ||(EnterGameTime.Month - lastUpdateTime.Month>0) || (EnterGameTime.Day - lastUpdateTime.Day > 0))
@@ -69,8 +67,8 @@ public class ShareRedSchduleData : Util.Singleton<ShareRedSchduleData>
             }
         }
 
-        // The new-day check below compares with the saved last update time, read before MDaydata
-        // may have been replaced above.
+        // This check reads MDaydata after it may have been replaced above, so LastUpdateTime is
+        // already today and the progress trim below only runs when CommonData was not reset first.
         mDicData = SaveGame.Load<DicData>(DicDataKey);
         if (mDicData == null)
         {
@@ -87,11 +85,12 @@ public class ShareRedSchduleData : Util.Singleton<ShareRedSchduleData>
         }
         else
         {
-            var lastUpdateTime = savedUpdateTime;
+            var lastUpdateTime = mCommonData.MDaydata.LastUpdateTime;
             if (EnterGameTime.Year - lastUpdateTime.Year > 0 || (EnterGameTime.Month - lastUpdateTime.Month > 0) || (EnterGameTime.Day - lastUpdateTime.Day > 0))
             {
-                // The loop walks the QuotaId keys of the dictionary.
-                foreach (int i in new List<int>(mDicData.Dic_video_schdule.Keys))
+                // The loop indexes the dictionary by position 0..Count-1, so this relies on those
+                // integers being existing QuotaId keys.
+                for (int i = 0; i < mDicData.Dic_video_schdule.Count; i++)
                 {
                     if (mDicData.Dic_video_schdule[i] > 100)
                         mDicData.Dic_video_schdule[i] = (mDicData.Dic_video_schdule[i] % 100);

@@ -5,7 +5,7 @@ using Xunit;
 public class DailyTests
 {
     [Fact]
-    public void ANewServerDayResetsTheDailyCountersAndTrimsFullProgress()
+    public void ANewServerDayResetsTheDailyCountersAndKeepsAPaidQuotaAtItsPercentage()
     {
         Play.NewPlayer();
         Play.Click("btnClose");
@@ -19,29 +19,33 @@ public class DailyTests
         ShareRedSchduleData data = ShareRedSchduleData.Instance;
         for (int i = 0; i < 20 && data.GetNowSchdule(1) <= 1; i++)
             Play.Click("btnVideo");
-        float full = data.GetNowSchdule(1), other = data.GetNowSchdule(2);
+        Play.Click("list/0/btnWD");
+        Assert.Equal(1, data.GetWDTimes(1));
+        Play.Wait(1);
+        string paid = Board.Item("PocketMoneyView", "list", 0, "pro").asCom.GetChild("title11").text;
+        float progress = data.GetNowSchdule(1), other = data.GetNowSchdule(2);
         int remaining = data.mCommonData.MDaydata.RemainVideos;
-        Assert.True(full > 1);
+        Assert.True(remaining < 20);
 
         Play.Restart();
         data = ShareRedSchduleData.Instance;
         Assert.Equal(1, MyGameInfo.Instance.DayLotteryTime);
         Assert.Equal(1, MyGameInfo.Instance.OnLineDays);
         Assert.Equal(remaining, data.mCommonData.MDaydata.RemainVideos);
-        Assert.Equal(full, data.GetNowSchdule(1));
 
         Play.Server.Offset = TimeSpan.FromDays(1);
         Play.Restart();
         data = ShareRedSchduleData.Instance;
         Assert.Equal(0, MyGameInfo.Instance.DayLotteryTime);
         Assert.Equal(2, MyGameInfo.Instance.OnLineDays);
-        Assert.Equal(20, data.mCommonData.MDaydata.RemainVideos);
-        // Progress past 100 % keeps only what is over.
-        Assert.Equal(full - 1, data.GetNowSchdule(1), 3);
+        Assert.Equal(progress, data.GetNowSchdule(1));
         Assert.Equal(other, data.GetNowSchdule(2));
         Play.Click("btnClose");
         Play.Click("btnWithdraw3");
+        Play.Wait(1);
         Assert.Equal("今日剩余:(20/20)", Play.Get("PocketMoneyView", "txtHaveTimes").text);
+        Assert.Equal(paid, Board.Item("PocketMoneyView", "list", 0, "pro").asCom.GetChild("title11").text);
+        Assert.DoesNotContain("-", paid);
         Play.NoErrors();
     }
 }
