@@ -1292,7 +1292,8 @@ public class MyGameInfo : Util.Singleton<MyGameInfo>
 
         currPropDay = 1;
         // Counts fully claimed task groups, starting from one unlocked group. Each complete group
-        // unlocks one more while OnLineDays is still above the count. Groups are not required to
+        // unlocks one more while OnLineDays is still above the count and the sheet has a next
+        // group, so currPropDay never passes the sheet's day count. Groups are not required to
         // be consecutive. Example: OnLineDays 3 with groups 0 and 1 fully claimed gives
         // currPropDay 3.
         for (int i = 0; i < newMenConfigs.Count; i++)
@@ -1302,7 +1303,7 @@ public class MyGameInfo : Util.Singleton<MyGameInfo>
             bool task3 = IsNewWDGet(i, "cashTask");
             bool task4 = IsNewWDGet(i, "propTask");
             //任务组完成 且 累计登录天数影像进度
-            if (task1 && task2 && task3 && task4 && OnLineDays > currPropDay)
+            if (task1 && task2 && task3 && task4 && OnLineDays > currPropDay && currPropDay < newMenConfigs.Count)
             {
                 currPropDay++;
                 Debug.Log("currPropDay" + currPropDay);

@@ -96,4 +96,24 @@ public class RuleTests
         }
         Assert.Equal(46, MyGameInfo.Instance.HaveDebris);
     }
+
+    [Fact]
+    public void OnTheEighthDayWithEveryWelfareDayClaimedALevelStartsOnTheLastDay()
+    {
+        Play.NewPlayer();
+        MyGameInfo info = MyGameInfo.Instance;
+        for (int day = 0; day < info.GetCongigLsit<Money12>().Count; day++)
+            foreach (string task in new[] { "levelTask", "videoTask", "cashTask", "propTask" })
+                info.GetNewTask(day, task);
+        info.OnLineDays = 8;
+        Play.Restart();
+        Assert.Equal(7, MyGameInfo.Instance.currPropDay);
+        Play.NoErrors();
+        Assert.Contains("GameView", Play.Windows);
+        Play.Click("btnClose");
+        Play.Click("btn12");
+        Assert.Equal("WelfareView", Play.Top);
+        Assert.Equal("通关30关", Board.Item("WelfareView", "listTask", 0, "txtTask").text);
+        Play.NoErrors();
+    }
 }
