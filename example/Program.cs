@@ -1,5 +1,5 @@
 // The start: boots the scene and reads commands from standard input, one a line:
-// wait S | screen | click PATH | tiles | tap X Y | key escape | pause | resume | quit
+// wait S | screen | click PATH | tiles | tap X Y | key escape | pause | resume | open VIEW | quit
 using System;
 using System.Globalization;
 using System.Text;
@@ -81,10 +81,15 @@ public static class Program
                 EngineHost.Frames(1);
                 Console.WriteLine("windows: " + OpenWindows());
                 break;
+            case "open":
+                Util.Singleton<FUIFramework.UiManager>.Instance.ShowWind(words[1]);
+                EngineHost.Frames(1);
+                Console.WriteLine("opened " + words[1] + "; windows: " + OpenWindows());
+                break;
             case "quit":
                 return false;
             default:
-                Console.WriteLine("commands: wait S, screen, click PATH, tiles, tap X Y, key escape, pause, resume, quit");
+                Console.WriteLine("commands: wait S, screen, click PATH, tiles, tap X Y, key escape, pause, resume, open VIEW, quit");
                 break;
         }
         if (EngineHost.QuitRequested)
@@ -97,7 +102,7 @@ public static class Program
         return string.Join(", ", GRoot.inst.Windows.ConvertAll(w => w.name));
     }
 
-    /// <summary>The visible, touchable object at PATH (names, or item indexes, split by '/') in the topmost window holding it.</summary>
+    /// <summary>The object at PATH (names, or item indexes, split by '/') in the topmost window holding one, if it is visible and touchable there; else null.</summary>
     public static GObject Find(string path)
     {
         foreach (Window window in GRoot.inst.Windows)
@@ -110,11 +115,12 @@ public static class Program
                 obj = com == null ? null : int.TryParse(part, out index)
                     ? (index < com.numChildren ? com.GetChildAt(index) : null) : com.GetChild(part);
             }
-            bool touchable = obj != null && obj.shown;
+            if (obj == null)
+                continue;
+            bool touchable = obj.shown;
             for (GObject o = obj; touchable && o != null; o = o.parent)
                 touchable = o.touchable;
-            if (touchable)
-                return obj;
+            return touchable ? obj : null;
         }
         return null;
     }

@@ -119,9 +119,12 @@ public class RedPacketTests
         Play.NewPlayer();
         Play.Click("btnClose");
         Play.Wait(5);
+        Assert.True(Board.TapPair(t => t != 0));
         EngineHost.Pause();
+        Play.Wait(70);
         EngineHost.Resume();
         Assert.Equal("GameView", Play.Top);
+        Assert.DoesNotContain("FailView", Play.Windows);
 
         Play.Click("btnCountTime");
         Play.Click("btnGet");

@@ -34,10 +34,12 @@ namespace UnityEngine
         }
         /// <summary>Runs frames of 1/60 s for that much time (stops early once Application.Quit was called).</summary>
         public static void Run(float seconds) => Frames((int)Math.Ceiling(seconds * 60 - 1e-4));
+        /// <summary>Runs that many frames; none while the app is in the background (between Pause and Resume).</summary>
         public static void Frames(int count)
         {
-            for (int i = 0; i < count && !QuitRequested; i++) Engine.Frame();
+            for (int i = 0; i < count && !QuitRequested && !paused; i++) Engine.Frame();
         }
+        static bool paused;
         /// <summary>OnMouseUpAsButton to the enabled collider under the point nearest the camera; false when none.</summary>
         public static bool Tap(Vector2 worldPoint)
         {
@@ -49,8 +51,8 @@ namespace UnityEngine
             return true;
         }
         public static void PressKey(KeyCode key) => Input.pressed.Add(key);
-        public static void Pause() => Engine.SendAll("OnApplicationPause", true);
-        public static void Resume() => Engine.SendAll("OnApplicationPause", false);
+        public static void Pause() { paused = true; Engine.SendAll("OnApplicationPause", true); }
+        public static void Resume() { paused = false; Engine.SendAll("OnApplicationPause", false); }
 
         /// <summary>Destroys every object without running frames, clears timers, time, input, prefs cache and errors.</summary>
         public static void Reset()
@@ -65,6 +67,7 @@ namespace UnityEngine
             Input.pressed.Clear();
             Input.down.Clear();
             QuitRequested = false;
+            paused = false;
             PlayerPrefs.Drop();
             Errors.Clear();
             Resetting?.Invoke();
