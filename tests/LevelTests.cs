@@ -207,8 +207,11 @@ public class LevelTests
         Assert.Equal("关卡2", Game("txtLevel").text);
         TapOpenPair();
         int tiles = Tiles.Length;
+        Assert.False(Game("btnGoOn").shown);
 
         Play.Click("btnPause");
+        Assert.Equal(1, Play.View<GameView>().UiCtrls["c1"].selectedIndex);
+        Assert.True(Game("btnHome").shown);
         double paused = TimeLeft;
         Play.Wait(2);
         Assert.Equal(paused, TimeLeft);
@@ -216,6 +219,7 @@ public class LevelTests
         Assert.Equal(tiles, Tiles.Length);
 
         Play.Click("btnGoOn");
+        Assert.False(Game("btnHome").shown);
         Play.Wait(2);
         Assert.True(TimeLeft < paused - 1);
         Assert.True(TapOpenPair());
@@ -293,6 +297,10 @@ public class LevelTests
         Assert.Equal(2, MyGameInfo.Instance.playerLevel);
         Assert.Equal(20, MyGameInfo.Instance.PigProgress);
         Assert.Equal("关卡3", Game("txtLevel").text);
+        // MainView was disposed on the way into level 1; its avatar handler still finds its children.
+        Play.Click("btnPause");
+        Play.Click("btnHome");
+        Assert.Equal("MainView", Play.Top);
         Play.NoErrors();
     }
 

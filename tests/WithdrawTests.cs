@@ -61,6 +61,7 @@ public class WithdrawTests
         Assert.Equal("通关5关", Board.Item("NewWithdarwView", "list", 0, "txtLevel").text);
         Assert.True(Board.Item("NewWithdarwView", "list", 1, "btnGet").touchable);
         Assert.False(Board.Item("NewWithdarwView", "list", 2, "btnGet").touchable);
+        Assert.False(Play.Get("NewWithdarwView", "btnVideo").shown);
 
         Play.Click("list/0/btnGet");
         Assert.Equal(0, Play.View<NewWithdarwView>().UiCtrls["c1"].selectedIndex);
@@ -77,6 +78,7 @@ public class WithdrawTests
             Play.Click("btnVideo");
         Assert.Equal(0.6f, NewWithdrawData.instance.HaveGold, 4);
         Assert.Equal(1, Play.View<NewWithdarwView>().UiCtrls["c1"].selectedIndex);
+        Assert.False(Play.Get("NewWithdarwView", "btnVideo").shown);
 
         Play.Click("btnWD");
         Assert.Equal(1, Info.HaveWDTimes);
@@ -143,6 +145,7 @@ public class WithdrawTests
         Assert.True(Board.Item("WelfareView", "listTask", 1, "title").visible);
         Assert.False(Board.Item("WelfareView", "listTask", 1, "btnGet").visible);
         Play.Click("btnSure");
+        Assert.False(Play.Get("WelfareView", "btnSure").shown);
         Play.Wait(2.1f);
         Assert.Equal(10, ((GProgressBar)Play.Get("WelfareView", "proCash")).value, 3);
 

@@ -28,8 +28,21 @@ namespace FairyGUI
         public EventListener onClick { get { return _onClick ?? (_onClick = new EventListener(this, "onClick")); } }
         public DisplayObject displayObject { get { return _displayObject ?? (_displayObject = new DisplayObject()); } }
 
-        /// <summary>Visible and not hidden by its group (FairyGUI's internalVisible).</summary>
-        public bool internalVisible { get { return visible && (group == null || group.internalVisible); } }
+        /// <summary>The display gear: a controller of the parent and the pages this object shows on (null: every page).</summary>
+        internal string gearController;
+        internal int[] gearPages;
+
+        /// <summary>Visible, on a page of its display gear, and not hidden by its group (FairyGUI's internalVisible).</summary>
+        public bool internalVisible { get { return visible && GearShows && (group == null || group.internalVisible); } }
+
+        bool GearShows
+        {
+            get
+            {
+                Controller c = gearController == null || parent == null ? null : parent.GetController(gearController);
+                return c == null || Array.IndexOf(gearPages, c.selectedIndex) >= 0;
+            }
+        }
 
         /// <summary>Effectively on screen: it and every ancestor up to GRoot are internally visible.</summary>
         public bool shown
@@ -91,14 +104,18 @@ namespace FairyGUI
         public GList asList { get { return this as GList; } }
 
         /// <summary>
-        /// A click on this object: its onClick listeners get an EventContext whose sender is the object
-        /// (data null), then the click bubbles to each ancestor's onClick; where an ancestor is an item of a
-        /// GList, that list's onClickItem fires with the item as data.
+        /// A click on this object: a button with a related controller first selects its page, then its
+        /// onClick listeners get an EventContext whose sender is the object (data null), then the click
+        /// bubbles to each ancestor alike; where an ancestor is an item of a GList, that list's
+        /// onClickItem fires with the item as data.
         /// </summary>
         public void FireClick()
         {
             for (GObject o = this; o != null; o = o.parent)
             {
+                GButton button = o as GButton;
+                if (button != null && button.relatedController != null && o.parent != null)
+                    o.parent.GetController(button.relatedController).selectedIndex = button.relatedPage;
                 if (o._onClick != null)
                     o._onClick.Call();
                 GList list = o.parent as GList;
@@ -264,12 +281,16 @@ namespace FairyGUI
                     ((GComponent)c).StopTransitions();
         }
 
+        /// <summary>Disposes the children but keeps them in the child list, as FairyGUI does, so GetChild still finds them.</summary>
         public override void Dispose()
         {
             if (isDisposed)
                 return;
-            foreach (GObject c in _children.ToArray())
+            foreach (GObject c in _children)
+            {
+                c.parent = null;
                 c.Dispose();
+            }
             foreach (Transition t in Transitions)
                 t.Stop();
             base.Dispose();

@@ -118,6 +118,12 @@ namespace FairyGUI
                 obj.alpha = Num(a("alpha"));
             if (a("text") != null)
                 obj.text = a("text");
+            string[] gear = a("gear") == null ? null : a("gear").Split(':');
+            if (gear != null)
+            {
+                obj.gearController = gear[0];
+                obj.gearPages = Array.ConvertAll(gear[1].Split(','), int.Parse);
+            }
 
             if (obj is GButton)
             {
@@ -125,6 +131,12 @@ namespace FairyGUI
                     ((GButton)obj).title = a("title");
                 if (a("icon") != null)
                     ((GButton)obj).icon = a("icon");
+                string[] selects = a("selects") == null ? null : a("selects").Split(':');
+                if (selects != null)
+                {
+                    ((GButton)obj).relatedController = selects[0];
+                    ((GButton)obj).relatedPage = int.Parse(selects[1]);
+                }
             }
             else if (obj is GLoader)
                 ((GLoader)obj).url = a("url");

@@ -45,6 +45,9 @@ namespace FairyGUI
     public class GButton : GComponent
     {
         string _title, _icon;
+        /// <summary>A controller of the parent and the page that a click selects (null: none).</summary>
+        internal string relatedController;
+        internal int relatedPage;
 
         /// <summary>Also sets the text of a child named "title".</summary>
         public string title
