@@ -116,10 +116,16 @@ public class RedPacketTests
     [Fact]
     public void ReturnFromBackgroundOffersATypeFourPacket()
     {
-        Play.NewPlayer();
-        Play.Click("btnClose");
-        Play.Wait(5);
-        Assert.True(Board.TapPair(t => t != 0));
+        // The countdown runs once a pair is gone; a new board until a pair other than the red one is open.
+        bool running = false;
+        for (int i = 0; i < 10 && !running; i++)
+        {
+            Play.NewPlayer();
+            Play.Click("btnClose");
+            Play.Wait(5);
+            running = Board.TapPair(t => t != 0);
+        }
+        Assert.True(running);
         EngineHost.Pause();
         Play.Wait(70);
         EngineHost.Resume();
