@@ -330,10 +330,10 @@ public class BoxView : UiBase
     protected override void OnHide()
     {
         base.OnHide();
-        // Effects spawned while opening boxes are destroyed here; OnShown starts a new list.
+        // Effects spawned while opening boxes go back to the pool here; OnShown starts a new list.
         for (int i = 0; i < effects.Count; i++)
         {
-            GameObject.Destroy(effects[i].gameObject);
+            pool.Despawn(effects[i], 0);
         }
     }
 

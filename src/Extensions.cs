@@ -76,8 +76,9 @@ public static class Extensions
         }
         else
         {
-            // A random angle from 0 to 359 gives slot angle/60; for example 200 gives 3.
-            return rReward / 60;
+            // A random angle from 0 to 359 gives the slot whose centre is nearest, rounding
+            // angle/60; for example 200 gives 3, and 340 gives 0 again.
+            return (rReward + 30) / 60 % 6;
         }
     }
 }

@@ -42,6 +42,7 @@ public static class FGUIUtil
                 obj = obj.parent;
             }
             pos += obj.xy;    
+            if (obj.pivotAsAnchor)pos -= new Vector2(obj.width * obj.pivotX, obj.height * obj.pivotY);
         }
         else
         {
@@ -64,11 +65,11 @@ public static class FGUIUtil
         textField.text = str;
         GRoot.inst.AddChild(tip);
         tip.position = new Vector3(0, GRoot.inst.height / 2, 0);
-        // Rises 30 units over one second, then is removed, and its GameObject is destroyed half a
-        // second later.
+        // Rises 30 units over one second, then is disposed (which removes it and its relation to
+        // GRoot), and its GameObject is destroyed half a second later.
         tip.TweenMoveY(GRoot.inst.height / 2 - 30, 1).OnComplete(()=>
         {
-            tip.RemoveFromParent();
+            tip.Dispose();
             GameObject.Destroy(tip.displayObject.gameObject,0.5f);
         });
     }

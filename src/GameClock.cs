@@ -122,7 +122,7 @@ public class GameClock : MonoBehaviour
                     {
                         hour = 0;
                         day += 1;
-                        if (day >= 31)
+                        if (day > System.DateTime.DaysInMonth(year, month))
                         {
                             day = 1;
                             month += 1;
@@ -184,7 +184,7 @@ public class GameClock : MonoBehaviour
                     {
                         hour = 0;
                         day += 1;
-                        if (day >= 31)
+                        if (day > System.DateTime.DaysInMonth(year, month))
                         {
                             day = 1;
                             month += 1;

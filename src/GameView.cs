@@ -31,6 +31,7 @@ public class GameView : UiBase {
     GoWrapper wrapper4;
     GoWrapper warpperGold;
     Tween tween2;
+    Tween limitTween;
     bool isCanGetLimit;
     System.Random random=new System.Random();
     public override string WinName { get { return "GameView"; } }
@@ -121,10 +122,11 @@ public class GameView : UiBase {
         UiObjs["btnWithdraw"].asButton.visible = true;
         UiObjs["WDHint"].asImage.visible = true;
         UiObjs["groupHit"].asGroup.visible = false;
-        // wrapper3 and wrapper4 are only created when isSHUCAI is false, so this method expects
-        // that setup to have run in OnInit.
-        wrapper3.visible = true;
-        wrapper4.visible = false;
+        // wrapper3 and wrapper4 are only created when isSHUCAI is false.
+        if (wrapper3 != null) {
+            wrapper3.visible = true;
+            wrapper4.visible = false;
+        }
         UiTions["t3"].Play();
         if (Util.Singleton<MyGameInfo>.Instance.PigProgress >= 80) {
             UiTions["t0"].Play();
@@ -428,9 +430,12 @@ public class GameView : UiBase {
     /// Readiness is measured from LimitClickDataTime, which is stored as a string, against
     /// limitTime in seconds. If not ready, a linear tween counts down the remainder and shows it as
     /// "00:ss". The seconds are never split into minutes, so only values under 100 fit the
-    /// two-digit display.
+    /// two-digit display. A countdown left from an earlier showing is killed first.
     /// </summary>
     void CheckLimitTime() {
+        if (limitTween != null) {
+            DG.Tweening.TweenExtensions.Kill(limitTween);
+        }
         var nowTime = DateTime.Now - Convert.ToDateTime(Util.Singleton<MyGameInfo>.Instance.LimitClickDataTime);
 
         if (nowTime.TotalSeconds >= Util.Singleton<MyGameInfo>.Instance.limitTime) {
@@ -446,7 +451,7 @@ public class GameView : UiBase {
             UiTions["t6"].Stop();
             UiObjs["canGet"].asLoader.visible = false;
             UiObjs["txtCountTime"].asTextField.visible = true;
-            DOTween.To(() => { return time; }, x => time = x, 0, time).SetEase(Ease.Linear).OnUpdate(() => {
+            limitTween = DOTween.To(() => { return time; }, x => time = x, 0, time).SetEase(Ease.Linear).OnUpdate(() => {
                 UiObjs["txtCountTime"].asTextField.text = string.Format("00:{0}", ((int)time).ToString("d2"));
             }).OnComplete(() => {
                     UiObjs["canGet"].asLoader.visible = true;
@@ -517,8 +522,10 @@ public class GameView : UiBase {
         // lands. Toggling the effect off and on restarts it.
         Observable.Timer(TimeSpan.FromSeconds(1.5)).Subscribe(_ => {
             UiObjs["txtGold"].asTextField.text = Util.Singleton<MyGameInfo>.Instance.Golds.ToString("f2") + "元";
-            warpperGold.visible = false;
-            warpperGold.visible = true;
+            if (warpperGold != null) {
+                warpperGold.visible = false;
+                warpperGold.visible = true;
+            }
         });
     }
 
@@ -632,7 +639,9 @@ public class GameView : UiBase {
             }
             lastTime = currTime;
         }
-        wrapper4.visible = true;
+        if (wrapper4 != null) {
+            wrapper4.visible = true;
+        }
         float t = 0;
         // Countdown tween runs t from 0 up to currTime over currTime seconds, so remaining time is
         // lastTime - t. Example: levelTime 60, 20 left, addTime 5 gives currTime 25; the bar then

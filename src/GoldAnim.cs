@@ -39,7 +39,7 @@ public static class GoldAnim {
         gImage.TweenMove(new Vector2(x* GetOneOrMinusOne(r), (50 - x) * GetOneOrMinusOne(r)) + starPos , 0.5f).
             SetEase(EaseType.BackOut).OnComplete(()=> {
                 gImage.TweenMove(endPos, 1f).SetEase(EaseType.BackIn).OnComplete(()=> {
-                    	gImage.visible = false;
+                    	gImage.Dispose();
                     });
             });
 

@@ -149,10 +149,10 @@ public class MainGame : MonoBehaviour
     {
         for (int i = 0; i < intIds.Count; i++)
         {
-            // The callback reads i, which is shared by every pass of the loop. It sees the current
-            // value of i when it runs and only finds the right id if it runs before the next pass.
-            Util.Singleton<AdControl>.Instance.GetAdIntExtraParams(intIds[i], (string info) => {
-                Debug.Log(string.Format("{0}插屏信息：{1}", intIds[i], info));
+            // The callback may run after the loop has moved on, so it keeps this pass's id.
+            string id = intIds[i];
+            Util.Singleton<AdControl>.Instance.GetAdIntExtraParams(id, (string info) => {
+                Debug.Log(string.Format("{0}插屏信息：{1}", id, info));
                 if (info.Length > 0)
                 {
                     // Expects text such as "2,3": the digit at position 0 is the start level and
@@ -160,17 +160,17 @@ public class MainGame : MonoBehaviour
                     // result for the same id would make Add throw.
                     var start = int.Parse(info.Substring(0, 1));
                     var interval = int.Parse(info.Substring(2, 1));
-                    startDic.Add(intIds[i], start);
-                    intervaltDic.Add(intIds[i], interval);
+                    startDic.Add(id, start);
+                    intervaltDic.Add(id, interval);
                 }
                 else
                 {
                     // With no setting, the ad starts at level 0 with an interval of 1, so it plays
                     // every level.
-                    startDic.Add(intIds[i], 0);
-                    intervaltDic.Add(intIds[i], 1);
+                    startDic.Add(id, 0);
+                    intervaltDic.Add(id, 1);
                 }
-                Debug.Log(intIds[i] + ":" + startDic[intIds[i]]);
+                Debug.Log(id + ":" + startDic[id]);
             });
             yield return new WaitForSeconds(0.15f);
         }
@@ -233,7 +233,7 @@ public class MainGame : MonoBehaviour
             WeChatContral.Instance.UserUrl_sprite.Value = downloadTexture.texture;
             WeChatContral.Instance.SaveLocalUserData();
         }
-
+        webRequest.Dispose();
     }
 
 

@@ -1226,11 +1226,12 @@ public class MyGameInfo : Util.Singleton<MyGameInfo>
         set
         {
             PlayerPrefs.SetInt("DayLotteryTime", value);
-            // LotteryHint is only ever switched off here. Each write also adds one to
-            // AllLotteryTIme, so write once per draw.
+            // LotteryHint is only ever switched off here. Each write above zero also adds one to
+            // AllLotteryTIme, so write once per draw; the daily reset to zero is no draw.
             if (value >= maxLottery)
                 LotteryHint.Value = false;
-            AllLotteryTIme += 1;
+            if (value > 0)
+                AllLotteryTIme += 1;
         }
     }
 

@@ -103,7 +103,7 @@ public class NewWithdarwView : FUIFramework.UiBase {
             }
             NewWithdrawData.instance.HaveGold += configs[index].rmb;
             NewWithdrawData.instance.SetIdGet(configs[index].id);
-            (UiObjs["txtHave"].asTextField).text = string.Format("可提现[color=#FF0000]{0}[/color]元", NewWithdrawData.instance.HaveGold);
+            (UiObjs["txtHave"].asTextField).text = string.Format("可提现[color=#FF0000]{0}[/color]元", NewWithdrawData.instance.HaveGold.ToString("f2"));
 
             sender.parent.GetChild("btnGet").asButton.visible = false;
             sender.parent.GetChild("btnHaveGet").asButton.visible = true;
@@ -161,7 +161,7 @@ public class NewWithdarwView : FUIFramework.UiBase {
                 }
                 NewWithdrawData.instance.HaveGold += configs[openIndex].rmb;
                 NewWithdrawData.instance.SetIdGet(configs[openIndex].id);
-                (UiObjs["txtHave"].asTextField).text = string.Format("可提现[color=#FF0000]{0}[/color]元", NewWithdrawData.instance.HaveGold);
+                (UiObjs["txtHave"].asTextField).text = string.Format("可提现[color=#FF0000]{0}[/color]元", NewWithdrawData.instance.HaveGold.ToString("f2"));
 
                 // Assumes the list child at openIndex is still the item for that config.
                 GObject item = list.GetChildAt(openIndex);
@@ -218,13 +218,11 @@ public class NewWithdarwView : FUIFramework.UiBase {
 					Util.Singleton<MyGameInfo>.Instance.TodayWD = 1;
 					Util.Singleton<MyGameInfo>.Instance.HaveWDTimes += 1;
                     NewWithdrawData.instance.HaveGold -= 0.3f;
-                    (UiObjs["txtHave"].asTextField).text = string.Format("可提现[color=#FF0000]{0}[/color]元", NewWithdrawData.instance.HaveGold);
+                    (UiObjs["txtHave"].asTextField).text = string.Format("可提现[color=#FF0000]{0}[/color]元", NewWithdrawData.instance.HaveGold.ToString("f2"));
                     FGUIUtil.ShowTip("提现请求已提交,请留意微信信息！");
                 }
-                (UiObjs["btnWD"].asButton).touchable = true;
-            });
-            // Turns the button back on after one second even if the wallet callback never comes.
-            Observable.Timer(TimeSpan.FromSeconds(1)).Subscribe(_ => {
+                // The button comes back only with the wallet's answer, so no second request goes
+                // out while this one is pending.
                 (UiObjs["btnWD"].asButton).touchable = true;
             });
         } else {

@@ -194,16 +194,18 @@ public class ShareRedSchduleData : Util.Singleton<ShareRedSchduleData>
             return;
         for (int i = 0; i < redSchduleConfigs.Count; i++)
         {
-            // Sections are matched to a quota by QuotaId; the first quota with none ends the whole
-            // pass, so quotas after it gain nothing.
+            // Sections are matched to a quota by QuotaId; a quota with none gains nothing and the
+            // pass goes on to the next.
             var sections = redSectionConfigs.FindAll(x => x.QuotaId == redSchduleConfigs[i].QuotaId);
             Debug.Log("sections.Count:" + sections.Count);
             if (sections.Count < 1)
-                return;
+                continue;
             // Sorted by progressAlue from high to low, so the first section whose threshold the
             // progress reaches is the highest one that applies.
             sections.Sort((x, y) => -x.progressAlue.CompareTo(y.progressAlue));
-            var nowSchdule = mDicData.Dic_video_schdule[redSchduleConfigs[i].QuotaId];
+            // A quota added to the config after the record was saved starts from zero.
+            float nowSchdule;
+            mDicData.Dic_video_schdule.TryGetValue(redSchduleConfigs[i].QuotaId, out nowSchdule);
             float min = 0, max = 0;
             for (int j = 0; j < sections.Count; j++)
             {
@@ -218,7 +220,7 @@ public class ShareRedSchduleData : Util.Singleton<ShareRedSchduleData>
             // draw of 1500..2999, so 1.5 to 2.999. If no section matched, both are 0 and the step
             // is 0.
             var add = random.Next((int)(min * 1000), (int)(max * 1000)) / 1000f;
-            mDicData.Dic_video_schdule[redSchduleConfigs[i].QuotaId] += add;
+            mDicData.Dic_video_schdule[redSchduleConfigs[i].QuotaId] = nowSchdule + add;
             // Reports the unlock on every video once progress is at or above 100, not only the
             // first time.
             if (mDicData.Dic_video_schdule[redSchduleConfigs[i].QuotaId] >= 100)

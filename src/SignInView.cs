@@ -99,8 +99,9 @@ public class SignInView : UiBase
             }
             else if (Util.Singleton<MyGameInfo>.Instance.SignNum + 1 == i && !Util.Singleton<MyGameInfo>.Instance.IsOneDay(Util.Singleton<MyGameInfo>.Instance.today, Convert.ToDateTime(Util.Singleton<MyGameInfo>.Instance.SignData)))
             {
-                // A new effect is spawned on every showing while the next day can be claimed;
-                // effect holds only the latest one, which OnSigin destroys.
+                // A new effect is spawned on every showing while the next day can be claimed; the
+                // one from an earlier showing goes back to the pool, and OnSigin destroys the latest.
+                if (effect) { Util.Singleton<MyGameManager>.Instance.pool.Despawn(effect, 0); }
                 Transform node= Util.Singleton<MyGameManager>.Instance.pool.Spawn("effect_qiandao", Vector3.zero, Quaternion.identity);
                 GGraph holder =  UiObjs["holder"].asGraph;
                 node.localPosition = new Vector3(65f, -64.5f, 0);

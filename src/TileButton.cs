@@ -44,7 +44,7 @@ public class TileButton : MonoBehaviour {
         // The button sits under a holder; moves and destruction act on that holder, and withdraw
         // reparents it back to this grandparent.
         defultParent = transform.parent.parent;
-        defultPos = Vector3.zero;
+        defultPos = transform.parent.position;
     }
 
     void Start() {

@@ -28,6 +28,7 @@ public class WelfareView : UiBase
     private GProgressBar pro;
 
     List<Money12> newMenConfigs;
+    int selectDay;
 
     protected override void OnInit()
     {
@@ -116,15 +117,14 @@ public class WelfareView : UiBase
     }
 
     /// <summary>
-    /// Claims a task reward for the current day. Each task array holds the target at [0] and the
-    /// reward in yuan at [1].
+    /// Claims a task reward for the day whose tab is selected. Each task array holds the target at
+    /// [0] and the reward in yuan at [1].
     /// </summary>
     EventCallback1 AddTaskCB(int id)
     {
         return c =>
         {
-            var config =
-                newMenConfigs.Find(x => x.Id == Util.Singleton<MyGameInfo>.Instance.currPropDay);
+            var config = newMenConfigs[selectDay];
             float rewardNum = 0;
             if (id == 0)
                 rewardNum = config.levelTask[1];
@@ -147,9 +147,9 @@ public class WelfareView : UiBase
             Debug.Log("currPropDay" + (Util.Singleton<MyGameInfo>.Instance.currPropDay - 1));
             Debug.Log(listDay.GetChildAt(Util.Singleton<MyGameInfo>.Instance.currPropDay - 1).asButton.GetChild("title1")
                 .asTextField.text);
-            listDay.GetChildAt(Util.Singleton<MyGameInfo>.Instance.currPropDay - 1).asButton.FireClick();
+            listDay.GetChildAt(selectDay).asButton.FireClick();
             UmengDisMgr.Instance.CountOnNumber("tx12_get",
-                string.Format("第{0}天：{1}", Util.Singleton<MyGameInfo>.Instance.currPropDay, taskStrs[id]));
+                string.Format("第{0}天：{1}", config.Id, taskStrs[id]));
         };
     }
 
@@ -184,6 +184,7 @@ public class WelfareView : UiBase
                 return;
             }
 
+            selectDay = index;
             var config = newMenConfigs[index];
             // The red dot is cleared first and set again below only if some task in this day is
             // complete but unclaimed.
@@ -246,7 +247,7 @@ public class WelfareView : UiBase
                         listTask.GetChildAt(i).asCom.GetChild("btnGet").asButton.visible = true;
                         listDay.GetChildAt(index).asButton.GetChild("red").asGraph.visible = true;
                         UmengDisMgr.Instance.CountOnNumber("tx12_achieve",
-                            string.Format("第{0}天：{1}", Util.Singleton<MyGameInfo>.Instance.currPropDay, taskStrs[i]));
+                            string.Format("第{0}天：{1}", config.Id, taskStrs[i]));
                     }
                 }
                 else

@@ -68,7 +68,6 @@ public class WinView : UiBase
         // which prevents an accidental immediate tap.
         DOTween.To(() => i, x => i = x, 1, 1f).OnComplete(() => { SetClcik(true); });
         UmengDisMgr.Instance.CountOnPeoples("page_show", Util.Singleton<MyGameInfo>.Instance.currLevel.ToString());
-        OnNext();
     }
 
     void SetClcik(bool b)

@@ -37,14 +37,23 @@ static class Board
         Assert.Equal("OpenHongbaoView", Play.Top);
     }
 
-    /// <summary>Then takes the free packet and goes on to level 2.</summary>
+    /// <summary>Then takes the free packet and goes on to level 2 from the win screen.</summary>
     public static void TakeFirstPacket()
     {
         WinFirstLevel();
         Play.Click("btnOpen");
         Play.Click("btnGet");
-        Play.Wait(1);
+        NextFromWinView();
         Assert.Equal(2, MyGameInfo.Instance.currLevel);
+    }
+
+    /// <summary>The win screen stays up; its buttons take a tap after a second.</summary>
+    public static void NextFromWinView()
+    {
+        Assert.Equal("WinView", Play.Top);
+        Play.Wait(1);
+        Play.Click("btnNext");
+        Play.Wait(1);
     }
 
     public static GObject Item(string window, string list, int index, string child)

@@ -273,9 +273,9 @@ public class LevelTests
         Assert.Equal(66.66f, MyGameInfo.Instance.Golds);
         Assert.False(Play.Get("ObtainView", "btnDouble").visible);
         Play.Click("btnGet");
-        Play.Wait(1);
         Assert.Equal(1, MyGameInfo.Instance.playerLevel);
         Assert.Equal(10, MyGameInfo.Instance.PigProgress);
+        Board.NextFromWinView();
         Assert.Equal("关卡2", Game("txtLevel").text);
         Assert.Equal(PrefabTiles(2), Tiles.Length);
 
@@ -293,9 +293,9 @@ public class LevelTests
         Assert.InRange(second, 1, 3);
         Assert.Equal(66.66f + first + second, MyGameInfo.Instance.Golds, 3);
         Play.Click("btnGet");
-        Play.Wait(1);
         Assert.Equal(2, MyGameInfo.Instance.playerLevel);
         Assert.Equal(20, MyGameInfo.Instance.PigProgress);
+        Board.NextFromWinView();
         Assert.Equal("关卡3", Game("txtLevel").text);
         // MainView was disposed on the way into level 1; its avatar handler still finds its children.
         Play.Click("btnPause");
