@@ -201,6 +201,21 @@ public class LevelTests
     }
 
     [Fact]
+    public void WithTheRewardPopupSwitchOnALevelStillPlays()
+    {
+        Play.NewPlayer(0.5f);
+        MyGameInfo.Instance.isSHUCAI = true;
+        Play.Wait(1.5f);
+        Play.Click("btnClose");
+        Assert.False(Game("btnTurntable").visible);
+        Assert.True(TapOpenPair());
+        Play.Click("btnCountTime");
+        Play.Click("btnGet");
+        Play.Wait(2);
+        Play.NoErrors();
+    }
+
+    [Fact]
     public void PauseMenuContinuesRestartsOrGoesHome()
     {
         ReturningPlayerStarts(1);

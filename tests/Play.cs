@@ -23,10 +23,10 @@ public static class Play
         Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + port);
     }
 
-    /// <summary>A new player: an empty save folder, the server's time now, then the start-up runs for a while.</summary>
-    public static void NewPlayer(float seconds = 2)
+    /// <summary>A new player: an empty save folder, the server's time now (or moved by offset), then the start-up runs for a while.</summary>
+    public static void NewPlayer(float seconds = 2, TimeSpan offset = default)
     {
-        Server.Offset = TimeSpan.Zero;
+        Server.Offset = offset;
         Boot(Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N")), seconds);
     }
 

@@ -35,6 +35,16 @@ public class StartTests
     }
 
     [Fact]
+    public void TheGameClockRunsFromTheLastDayOfFebruaryIntoMarch()
+    {
+        DateTime eve = new DateTime(2027, 2, 28, 23, 59, 50);
+        Play.NewPlayer(2, new DateTimeOffset(eve) - DateTimeOffset.UtcNow);
+        Play.Wait(15);
+        Assert.Equal(new DateTime(2027, 3, 1), GameClock.GetGameTime.Date);
+        Play.NoErrors();
+    }
+
+    [Fact]
     public void InterstitialsArePacedByTheAdSetting()
     {
         Environment.SetEnvironmentVariable("GAME_AD_INT_PARAMS", "level_up=4,2");

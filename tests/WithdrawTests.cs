@@ -1,4 +1,7 @@
+using System.IO;
 using FairyGUI;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
 using Xunit;
 
 public class WithdrawTests
@@ -123,6 +126,26 @@ public class WithdrawTests
     }
 
     [Fact]
+    public void AQuotaMissingFromASavedRecordFillsFromZero()
+    {
+        Play.NewPlayer();
+        // As saved before the third quota was in the sheet.
+        string file = Path.Combine(EngineHost.SaveFolder, ShareRedSchduleData.Instance.DicDataKey + ".json");
+        JObject record = JObject.Parse(File.ReadAllText(file));
+        ((JObject)record["Dic_video_schdule"]).Remove("3");
+        ((JObject)record["DicWDHistory"]).Remove("3");
+        File.WriteAllText(file, record.ToString());
+
+        Play.Restart();
+        Play.Click("btnClose");
+        Play.Click("btnWithdraw3");
+        Play.Click("btnVideo");
+        Assert.True(ShareRedSchduleData.Instance.GetNowSchdule(3) > 0);
+        Assert.True(ShareRedSchduleData.Instance.GetNowSchdule(1) > 0);
+        Play.NoErrors();
+    }
+
+    [Fact]
     public void WelfareTaskPaysOnceItsTargetIsMetAndLaterDaysStayLocked()
     {
         InLevelOne();
@@ -151,6 +174,29 @@ public class WithdrawTests
 
         Play.Click("listDay/1");
         Assert.Equal("登陆2天并完成前一天任务解锁。", Board.Tip());
+        Play.NoErrors();
+    }
+
+    [Fact]
+    public void AnEarlierDaysFinishedTaskIsClaimedForThatDay()
+    {
+        Play.NewPlayer();
+        foreach (string task in new[] { "levelTask", "videoTask", "cashTask", "propTask" })
+            Info.GetNewTask(1, task);
+        Info.OnLineDays = 2;
+        Info.AllVideo = 5;
+        Play.Restart();
+        Play.Click("btnClose");
+        Assert.Equal(2, Info.currPropDay);
+        Play.Click("btn12");
+        Play.Click("listDay/0");
+        Assert.Equal("（5/5）", Board.Item("WelfareView", "listTask", 1, "txtPro").text);
+
+        Play.Click("listTask/1/btnGet");
+        Assert.True(Info.IsNewWDGet(0, "videoTask"));
+        Assert.Equal(1f, Info.NewWDPro);
+        Assert.True(Board.Item("WelfareView", "listTask", 1, "title").visible);
+        Assert.Equal("（5/5）", Board.Item("WelfareView", "listTask", 1, "txtPro").text);
         Play.NoErrors();
     }
 
