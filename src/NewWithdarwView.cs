@@ -1,10 +1,8 @@
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 using FairyGUI;
 using DG.Tweening;
 using EasyExcelGenerated;
-using UniRx;
 
 /// <summary>
 /// Milestone list screen: rewards unlock once the level passes the condition and enough videos have
