@@ -268,7 +268,7 @@ public class GameView : UiBase {
         MyGameManager.Instance.ReStart();
         SetDate();
         if (tween != null) {
-            DG.Tweening.TweenExtensions.Kill(tween);
+            tween.Kill();
             tween = null;
         }
         TileButton.CanTouch = true;
@@ -279,7 +279,7 @@ public class GameView : UiBase {
     void OnGoOn(EventContext context) {
         TileButton.CanTouch = true;
         if (tween != null) {
-            DG.Tweening.TweenExtensions.Play(tween);
+            tween.Play();
         }
         UmengDisMgr.Instance.CountOnPeoples("pause_goon", Util.Singleton<MyGameInfo>.Instance.currLevel.ToString());
     }
@@ -415,7 +415,7 @@ public class GameView : UiBase {
     /// runs restarts it rather than stacking a second one.
     /// </summary>
     void ShowFingerAnys() {
-        if (tween2 != null && DG.Tweening.TweenExtensions.IsPlaying(tween2)) {
+        if (tween2 != null && tween2.IsPlaying()) {
             tween2.Restart(true, -1);
         }
         else {
@@ -434,7 +434,7 @@ public class GameView : UiBase {
     /// </summary>
     void CheckLimitTime() {
         if (limitTween != null) {
-            DG.Tweening.TweenExtensions.Kill(limitTween);
+            limitTween.Kill();
         }
         var nowTime = DateTime.Now - Convert.ToDateTime(Util.Singleton<MyGameInfo>.Instance.LimitClickDataTime);
 
@@ -497,7 +497,7 @@ public class GameView : UiBase {
     void OnPause() {
         TileButton.CanTouch = false;
         if (tween != null) {
-            DG.Tweening.TweenExtensions.Pause(tween);
+            tween.Pause();
         }
     }
 
@@ -632,7 +632,7 @@ public class GameView : UiBase {
         // levelTime; lastTime is the base the new tween subtracts from, so it must be set before
         // the tween is rebuilt.
         if (tween != null) {
-            DG.Tweening.TweenExtensions.Kill(tween);
+            tween.Kill();
             currTime += addTime;
             if (currTime > MyGameInfo.Instance.levelTime) {
                 currTime = MyGameInfo.Instance.levelTime;
@@ -674,7 +674,7 @@ public class GameView : UiBase {
         // inside the window adds to hits, and the counter is shown from the second hit on. When
         // the window ends, hits resets to 0 and the counter is hidden.
         if (tween3 != null) {
-            DG.Tweening.TweenExtensions.Kill(tween3);
+            tween3.Kill();
         }
         hits++;
         float t3 = 0;
@@ -785,7 +785,7 @@ public class GameView : UiBase {
         MyGameManager.Instance.OnWin -= Instance_OnWin;
         MyGameManager.Instance.OnFail -= Instance_OnFail;
         if (tween != null) {
-            DG.Tweening.TweenExtensions.Kill(tween);
+            tween.Kill();
             tween = null;
         }
     }
