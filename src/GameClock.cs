@@ -97,14 +97,13 @@ public class GameClock : MonoBehaviour
 
     static void RunGame()
     {
-        System.DateTime mCurrenTime = mServerTime;
-        millisecond = mCurrenTime.Millisecond;
-        second = mCurrenTime.Second;
-        minute = mCurrenTime.Minute;
-        hour = mCurrenTime.Hour;
-        day = mCurrenTime.Day;
-        month = mCurrenTime.Month;
-        year = mCurrenTime.Year;
+        millisecond = mServerTime.Millisecond;
+        second = mServerTime.Second;
+        minute = mServerTime.Minute;
+        hour = mServerTime.Hour;
+        day = mServerTime.Day;
+        month = mServerTime.Month;
+        year = mServerTime.Year;
         while (true)
         {
             Thread.Sleep(1000);
@@ -140,14 +139,13 @@ public class GameClock : MonoBehaviour
 
     static void InitGameTime()
     {
-        System.DateTime mCurrenTime = mServerTime;
-        millisecond = mCurrenTime.Millisecond;
-        second = mCurrenTime.Second;
-        minute = mCurrenTime.Minute;
-        hour = mCurrenTime.Hour;
-        day = mCurrenTime.Day;
-        month = mCurrenTime.Month;
-        year = mCurrenTime.Year;
+        millisecond = mServerTime.Millisecond;
+        second = mServerTime.Second;
+        minute = mServerTime.Minute;
+        hour = mServerTime.Hour;
+        day = mServerTime.Day;
+        month = mServerTime.Month;
+        year = mServerTime.Year;
     }
 
     static int millisecond;

@@ -702,10 +702,10 @@ public class GameView : UiBase {
                         // The break right after this keeps i at the chosen slot, so bubble i plays
                         // transition t(i-1).
                         UiTions["t" + (i - 1)].Play();
-                    }); ;
+                    });
                     paopao.scale = new Vector2(0.2f, 0.2f);
                     paopao.TweenScale(Vector2.one,2);
-                    paopao.asCom.visible = true;
+                    paopao.visible = true;
                     UmengDisMgr.Instance.CountOnNumber("qp_hb_achieve");
                     break;
                 }

@@ -27,13 +27,13 @@ public class MainView : UiBase {
 			// switch.
 			AudioController.SetCategoryVolume("Music", 1);
 			// fast way to change dialog sound volume is to change GRoot's sound volume
-			GRoot.inst.soundVolume = ((float)1);
+			GRoot.inst.soundVolume = 1;
 		});
 		UiObjs["btnCloseMusic"].asButton.onClick.Add(() =>
 		{
 			AudioController.SetCategoryVolume("Music", 0);
 			// fast way to change dialog sound volume is to change GRoot's sound volume
-			GRoot.inst.soundVolume = ((float)0);
+			GRoot.inst.soundVolume = 0;
 		});
 		// The sound buttons drive the "BGM" category, while the music buttons drive "Music".
 		UiObjs["btnOpenSound"].asButton.onClick.Add(() =>

@@ -482,7 +482,7 @@ public class MyGameInfo : Util.Singleton<MyGameInfo>
         int t = random.Next((int)(min * 100), (int)(max * 100) + 1);
         if (t < 1)
             t = 1;
-        return t / (float)100;
+        return t / 100f;
 
     }
 

@@ -82,7 +82,7 @@ public class NewRedView : UiBase {
 			UiObjs["txtOpen" + k].asTextField.text = string.Format("{0}元", 6.66);
 			UiObjs["redClose" + k].asLoader.visible = false;			
 			UiObjs["txtClose" + k].asTextField.visible = false;			
-			UiObjs["redOpen" + k].asLoader.visible = false;			;
+			UiObjs["redOpen" + k].asLoader.visible = false;
 			UiObjs["txtOpen" + k].asTextField.visible = false;		
 			if (!b)
 			{
@@ -91,7 +91,7 @@ public class NewRedView : UiBase {
 			}
 			else
 			{
-				UiObjs["redOpen" + k].asLoader.visible = true;			;
+				UiObjs["redOpen" + k].asLoader.visible = true;
 				UiObjs["txtOpen" + k].asTextField.visible = true;		
 			}
 		}

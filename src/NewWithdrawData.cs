@@ -60,7 +60,7 @@ public class NewWithdrawData
     {
         List<EasyExcelGenerated.NewWithdrawConfig> configs = MyGameInfo.Instance.GetNewWDConfig();
 
-        retConfgig = new List<EasyExcelGenerated.NewWithdrawConfig>(); ;
+        retConfgig = new List<EasyExcelGenerated.NewWithdrawConfig>();
         for (int i = 0; i < configs.Count; i++)
         {
             if (!IsIDGet(configs[i].id))

@@ -166,9 +166,8 @@ public class TurntableView : UiBase
     /// </summary>
     void SetTargetConfig()
     {
-        var configList = panConfigs;
         Dictionary<int, int> tmp = new Dictionary<int, int>();
-        foreach (var turntableConfig in configList)
+        foreach (var turntableConfig in panConfigs)
         {
             tmp.Add(turntableConfig.ID, turntableConfig.prob);
             if (Util.Singleton<MyGameInfo>.Instance.HaveDebris > 45 && turntableConfig.type == 3)
@@ -179,7 +178,7 @@ public class TurntableView : UiBase
         var id = Lottery.GetRewardID_Int(tmp);
         // This assumes config IDs start at 1 and match the list order. The same ID also drives the
         // rotation angle in Lucky.
-        config = configList[id - 1];
+        config = panConfigs[id - 1];
         Debug.LogError("抽中的ID:" +id);
     }
 
