@@ -249,7 +249,7 @@ public class BoxView : UiBase
             // Killing without completing skips OnComplete, so the skip button stays hidden while
             // keys remain.
             tween.Kill(false);
-            HintItemVideo();
+            HideItemVideo();
             Refresh();
             // Opens the box whose click started the video, spending one of the new keys.
             if (id != -1)
@@ -275,7 +275,7 @@ public class BoxView : UiBase
 
     }
 
-    void HintItemVideo()
+    void HideItemVideo()
     {
         // Both loops assume exactly nine items, as set in OnShown.
         for (int i = 0; i < 9; i++)
@@ -321,7 +321,7 @@ public class BoxView : UiBase
         Util.Singleton<AdControl>.Instance.ShowMessageAd("msg");
     }
 
-    void HintAD()
+    void HideAD()
     {
         Util.Singleton<AdControl>.Instance.HideMessageAd();
 

@@ -68,7 +68,7 @@ public class FailView : UiBase
         Util.Singleton<AdControl>.Instance.ShowMessageAd("msg");
     }
 
-    void HintAD()
+    void HideAD()
     {
         Util.Singleton<AdControl>.Instance.HideMessageAd();
 
@@ -77,7 +77,7 @@ public class FailView : UiBase
     protected override void OnHide()
     {
         base.OnHide();
-        HintAD();
+        HideAD();
     }
   
 

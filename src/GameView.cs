@@ -344,7 +344,7 @@ public class GameView : UiBase {
         Util.Singleton<MyGameInfo>.Instance.Golds += reward;
         UiCtrls["c1"].selectedIndex = 0;
         TileButton.CanTouch = true;
-        HintAD();
+        HideAD();
     }
 
     void OnPig(EventContext context) {
@@ -368,7 +368,7 @@ public class GameView : UiBase {
     }
 
     void OnClose(EventContext context) {
-        HintAD();
+        HideAD();
         Util.Singleton<MyGameInfo>.Instance.Golds += reward;
         TileButton.CanTouch = true;
         if (MainGame.m_this.HaveIntAd("click_hb_half_int", Util.Singleton<MyGameInfo>.Instance.currLevel)) {
@@ -486,7 +486,7 @@ public class GameView : UiBase {
         Util.Singleton<AdControl>.Instance.ShowMessageAd("msg");
     }
 
-    void HintAD() {
+    void HideAD() {
         Util.Singleton<AdControl>.Instance.HideMessageAd();
     }
 
@@ -680,7 +680,7 @@ public class GameView : UiBase {
         float t3 = 0;
         tween3 = DOTween.To(() => { return t3; }, x => t3 = x, inv, inv).OnComplete(()=> {
             hits = 0;
-            HintHit();
+            HideHit();
         });
         if (hits > 1) {
             ShowHit();
@@ -732,7 +732,7 @@ public class GameView : UiBase {
         UiTions["t4"].Play();
         UiTions["t5"].Play();
     }
-    void HintHit() {
+    void HideHit() {
         UiObjs["groupHit"].asGroup.visible = false;
     }
 

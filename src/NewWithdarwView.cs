@@ -85,7 +85,7 @@ public class NewWithdarwView : FUIFramework.UiBase {
 		Util.Singleton<AdControl>.Instance.ShowMessageAd("msg_small");
     }
 
-    void HintAD() {
+    void HideAD() {
 		Util.Singleton<AdControl>.Instance.HideMessageAd();
     }
 
@@ -187,7 +187,7 @@ public class NewWithdarwView : FUIFramework.UiBase {
         (UiObjs["groupWD"].asGroup).visible = true;
         UiTions["t0"].Play();
     }
-    void HintWD() {
+    void HideWD() {
         (UiObjs["groupWD"].asGroup).visible = false;
         UiTions["t0"].Stop();
     }
@@ -197,7 +197,7 @@ public class NewWithdarwView : FUIFramework.UiBase {
 
         (UiObjs["btnWD"].asButton).touchable = false;
 
-        HintWD();
+        HideWD();
 
         // 0.3 is the fixed amount of a single withdrawal.
         if (NewWithdrawData.instance.HaveGold < 0.3f) {
@@ -232,7 +232,7 @@ public class NewWithdarwView : FUIFramework.UiBase {
     void OnClose(EventContext context) {
         DoHideAnimation();
 
-        HintAD();
+        HideAD();
 
         // The interstitial depends on the placement and the current level.
         if (MainGame.m_this.HaveIntAd("xrcg_half", Util.Singleton<MyGameInfo>.Instance.currLevel)) {

@@ -57,7 +57,7 @@ public class ObtainView : FUIFramework.UiBase {
     }
 
 	void OnClose() {
-        HintAD();
+        HideAD();
 
 		if (Util.Singleton<MyGameInfo>.Instance.isWining) {
 			if (!Util.Singleton<FUIFramework.UiManager>.Instance.IsOpenWindow("BoxView")) {
@@ -188,7 +188,7 @@ public class ObtainView : FUIFramework.UiBase {
         }
     }
 
-    void HintAD() {
+    void HideAD() {
 		// On a win the message ad is left up, presumably for the win screen that opens next.
 		if (!Util.Singleton<MyGameInfo>.Instance.isWining) {
 			Util.Singleton<AdControl>.Instance.HideMessageAd();

@@ -49,7 +49,7 @@ public class OpenHongbaoView : UiBase {
         base.OnShown();
         // Any message ad left over from another screen is hidden before this screen picks its own
         // layout and ad.
-        HintAD();
+        HideAD();
         // All four groups start hidden, so each showing re-decides its layout without carrying
         // over the previous one.
         UiObjs["groupClose"].asGroup.visible = false;
@@ -121,7 +121,7 @@ public class OpenHongbaoView : UiBase {
             Util.Singleton<AdControl>.Instance.HideBanner();
         }
     }
-    void HintAD()
+    void HideAD()
     {
         Util.Singleton<AdControl>.Instance.HideMessageAd();
     }
@@ -144,12 +144,12 @@ public class OpenHongbaoView : UiBase {
             Util.Singleton<UiManager>.Instance.ShowWind("WinView");
         }
         DoHideAnimation();
-        HintAD();
+        HideAD();
     }
 
     private void OnClose(EventContext context)
     {
-        HintAD();
+        HideAD();
         // The return value is dropped here; the level_up and gj_half_int checks below decide
         // whether an interstitial actually shows.
         MainGame.m_this.HaveIntAd("level_win", Util.Singleton<MyGameInfo>.Instance.currLevel);
@@ -213,7 +213,7 @@ public class OpenHongbaoView : UiBase {
 
     private void OnOpen(EventContext context)
     {
-        HintAD();
+        HideAD();
         // The free first packet: playerLevel 0 with no big packet taken yet. The amount is read
         // before currHBID is incremented.
         if(Util.Singleton<MyGameInfo>.Instance.playerLevel+1 ==1 && Util.Singleton<MyGameInfo>.Instance.haveNewHongbao ==0)

@@ -65,7 +65,7 @@ public class PocketMoneyView : UiBase
         UiObjs["pro"].asProgress.GetChild("bar2").asImage.fillAmount = Util.Singleton<MyGameInfo>.Instance.playerLevel/500f;
         UiObjs["pro"].asProgress.GetChild("txt").asTextField.text = string.Format("已通过{0}关", Util.Singleton<MyGameInfo>.Instance.playerLevel);
         UmengDisMgr.Instance.CountOnNumber("lhq_show") ;
-        Util.Singleton<SDKManager>.Instance.HintBanner();
+        Util.Singleton<SDKManager>.Instance.HideBanner();
     }
 
     private void OnItemRenderer(int index, GObject item)

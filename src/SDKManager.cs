@@ -73,7 +73,7 @@ public class SDKManager : Singleton<SDKManager>
     /// <summary>
     /// 隐藏Baner
     /// </summary>
-    public void HintBanner()
+    public void HideBanner()
     {
         AdControl.Instance.HideBanner();
     }

@@ -152,7 +152,7 @@ public class SignInView : UiBase
             UmengDisMgr.Instance.CountOnNumber("daily_get", Util.Singleton<MyGameInfo>.Instance.SignNum.ToString());
 
         }, null);
-        HintAD();
+        HideAD();
     }
 
     void OnSigin()
@@ -182,14 +182,14 @@ public class SignInView : UiBase
     {
         Util.Singleton<AdControl>.Instance.ShowMessageAd("msg",0,0);
     }
-    void HintAD()
+    void HideAD()
     {
         Util.Singleton<AdControl>.Instance.HideMessageAd();
     }
     protected override void OnHide()
     {
         base.OnHide();
-        HintAD();
+        HideAD();
         // Like PocketMoneyView, closing this screen hands input back to the tiles.
         TileButton.CanTouch = true;
     }

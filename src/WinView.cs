@@ -37,7 +37,7 @@ public class WinView : UiBase
     protected override void DoHideAnimation()
     {
         base.DoHideAnimation();
-        HintAD();
+        HideAD();
     }
 
     void OnHome(EventContext context)
@@ -103,7 +103,7 @@ public class WinView : UiBase
         Util.Singleton<AdControl>.Instance.ShowMessageAd("msg", 0, 0);
     }
 
-    void HintAD()
+    void HideAD()
     {
         Util.Singleton<AdControl>.Instance.HideMessageAd();
     }
@@ -111,6 +111,6 @@ public class WinView : UiBase
     protected override void OnHide()
     {
         base.OnHide();
-        HintAD();
+        HideAD();
     }
 }

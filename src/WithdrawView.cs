@@ -97,7 +97,7 @@ public class WithdrawView : UiBase
     {
         AdControl.Instance.ShowMessageAd("msg_small", 0, 0, null, null, null);
     }
-    void HintAD()
+    void HideAD()
     {
         AdControl.Instance.HideMessageAd();
     }
@@ -493,7 +493,7 @@ public class WithdrawView : UiBase
             SDKManager.Instance.ShowInterstitialAd("tx_half", null);
         }
         // Hides the message ad shown in OnShown.
-        HintAD();
+        HideAD();
         
     }
     private void Instance_UpdataGolds()
