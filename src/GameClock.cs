@@ -48,9 +48,9 @@ public class GameClock : MonoBehaviour
 
     public static void CheckServerTime()
     {
-        GetServerTime((time, mBool) =>
+        GetServerTime((time, success) =>
         {
-            if (mBool == false)
+            if (success == false)
             {
                 ServerTimeFaild.Value = true;
                 return;

@@ -27,9 +27,9 @@ public class GameView : UiBase {
     int hits;
 
     GoWrapper wrapper3;
-    GoWrapper warpper2;
+    GoWrapper wrapper2;
     GoWrapper wrapper4;
-    GoWrapper warpperGold;
+    GoWrapper wrapperGold;
     Tween tween2;
     Tween limitTween;
     bool isCanGetLimit;
@@ -68,10 +68,10 @@ public class GameView : UiBase {
             var qp2 = Util.Singleton<MyGameManager>.Instance.pool.Spawn("effect_baoxianghongbao", Vector3.zero, Quaternion.identity);
             var qp3 = Util.Singleton<MyGameManager>.Instance.pool.Spawn("effect_baoxiang", Vector3.zero, Quaternion.identity);
             GoWrapper qp1Wrapper = new GoWrapper(qp1.gameObject);
-            warpper2 = new GoWrapper(qp2.gameObject);
+            wrapper2 = new GoWrapper(qp2.gameObject);
             wrapper3 = new GoWrapper(qp3.gameObject);
             n.SetNativeObject(qp1Wrapper);
-            n2.SetNativeObject(warpper2);
+            n2.SetNativeObject(wrapper2);
             n3.SetNativeObject(wrapper3);
 
             var n4 = UiObjs["proTime"].asProgress.GetChild("n2").asGraph;
@@ -82,9 +82,9 @@ public class GameView : UiBase {
 
             var n5 = UiObjs["effetGold"].asGraph;
             var qp5 = Util.Singleton<MyGameManager>.Instance.pool.Spawn("effect_dianji", Vector3.zero, Quaternion.identity);
-            warpperGold = new GoWrapper(qp5.gameObject);
-            n5.SetNativeObject(warpperGold);
-            warpperGold.visible = false;
+            wrapperGold = new GoWrapper(qp5.gameObject);
+            n5.SetNativeObject(wrapperGold);
+            wrapperGold.visible = false;
         }
         Util.Singleton<MyGameInfo>.Instance.NewWdHint.Subscribe(b => UiObjs["imgHint3"].asImage.visible = b);
         Util.Singleton<MyGameInfo>.Instance.NewRedOpenHint.Subscribe(b => UiObjs["group666"].asGroup.visible = b);
@@ -380,8 +380,8 @@ public class GameView : UiBase {
     void OnRedIcon(EventContext context) {
         redIconClick++;
         currPro += 10;
-        warpper2.visible = false;
-        warpper2.visible = true;
+        wrapper2.visible = false;
+        wrapper2.visible = true;
         UiObjs["finger"].asLoader.visible = false;
         // GetHongbao times 10 is cut to an integer and then scaled by 0.01, so the reward is a
         // tenth of the value with two decimals. Example: 0.57 gives 5 and then 0.05. Anything
@@ -408,13 +408,13 @@ public class GameView : UiBase {
             Util.Singleton<MyGameInfo>.Instance.currHongbaoType = 5;
             Util.Singleton<FUIFramework.UiManager>.Instance.ShowWind("OpenHongbaoView");
         }
-        ShowFingerAnys();
+        ShowFingerAsync();
     }
     /// <summary>
     /// A 30-second dummy tween acts as an idle timer before ShowFinger. Clicking again while it
     /// runs restarts it rather than stacking a second one.
     /// </summary>
-    void ShowFingerAnys() {
+    void ShowFingerAsync() {
         if (tween2 != null && tween2.IsPlaying()) {
             tween2.Restart(true, -1);
         }
@@ -522,9 +522,9 @@ public class GameView : UiBase {
         // lands. Toggling the effect off and on restarts it.
         Observable.Timer(TimeSpan.FromSeconds(1.5)).Subscribe(_ => {
             UiObjs["txtGold"].asTextField.text = Util.Singleton<MyGameInfo>.Instance.Golds.ToString("f2") + "元";
-            if (warpperGold != null) {
-                warpperGold.visible = false;
-                warpperGold.visible = true;
+            if (wrapperGold != null) {
+                wrapperGold.visible = false;
+                wrapperGold.visible = true;
             }
         });
     }
@@ -694,9 +694,9 @@ public class GameView : UiBase {
                     var x = paopao.size.x / 2;
                     var y = paopao.size.y / 2;
                     var toP = paopao.position;
-                    // The bubble starts centred on the screen position of openOps and then moves
+                    // The bubble starts centred on the screen position of openPos and then moves
                     // and scales back to its laid-out position over 2 seconds.
-                    paopao.position = FGUIUtil.WorldToUIPos(MyGameManager.Instance.openOps) + new Vector2(-x, -y);
+                    paopao.position = FGUIUtil.WorldToUIPos(MyGameManager.Instance.openPos) + new Vector2(-x, -y);
                     paopao.TweenMove(toP,2).OnComplete(() => {
                         // i is the loop variable, which C# shares across iterations of a for loop.
                         // The break right after this keeps i at the chosen slot, so bubble i plays

@@ -353,7 +353,7 @@ public class LevelControll : MonoBehaviour {
 
         Vector2 center = new Vector2((maxX + minX)/ 2, (maxY + minY) / 2);
         float orthographicSize = maxX - minX;       
-        MyGameManager.Instance.SetCamareData(center, orthographicSize);
+        MyGameManager.Instance.SetCameraData(center, orthographicSize);
         StartCoroutine(CheckCanClick());
     }
     /// <summary> 当点击一个方块时，消除相应方块 </summary>
@@ -367,17 +367,17 @@ public class LevelControll : MonoBehaviour {
     /// <summary> 防止相同方块消除时结束游戏 </summary>
     IEnumerator CheckCanClick() {
         yield return new WaitForEndOfFrame();
-        List<int> tpyList = new List<int>();
+        List<int> typeList = new List<int>();
         int aa = -1;
         // aa stays -1 only when no type repeats among bright tiles; types [2,5,2] raise it to 0
         // and skip the reshuffle.
         for (int i = 0; i < allBrightTiles.Count; i++) {
-            if (tpyList.Count > 0) {
-                if (tpyList.Contains(allBrightTiles[i].type)) {
+            if (typeList.Count > 0) {
+                if (typeList.Contains(allBrightTiles[i].type)) {
                     aa++;
                 }
             }
-            tpyList.Add(allBrightTiles[i].type);
+            typeList.Add(allBrightTiles[i].type);
         }
         // isAllRemove prevents reshuffling an empty board.
         if (aa == -1 && !isAllRemove) { 

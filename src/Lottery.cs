@@ -9,12 +9,12 @@ public class Lottery
 		List<WeightInfo> weightlist = new List<WeightInfo>(objDic.Keys.Count);
 		foreach (var kv in objDic)
 		{
-			weightlist.Add(new WeightInfo { ID = kv.Key, Weighet = kv.Value });
+			weightlist.Add(new WeightInfo { ID = kv.Key, Weight = kv.Value });
 		}
 
 		int total = 0;
 		for (int i = 0; i < weightlist.Count; i++)
-			total += weightlist[i].Weighet;
+			total += weightlist[i].Weight;
 		// Range is max-exclusive, so weights {1:3, 2:1} pick 1 for 0-2 and 2 for 3; empty or
 		// all-zero weights return 0.
 		int randomNum = UnityEngine.Random.Range(0, total);
@@ -23,7 +23,7 @@ public class Lottery
 		int rewardID = 0;
 		for (int i = 0; i < weightlist.Count; i++)
 		{
-			current += weightlist[i].Weighet;
+			current += weightlist[i].Weight;
 			if (current > randomNum)
 			{
 				rewardID = weightlist[i].ID;
@@ -35,7 +35,7 @@ public class Lottery
 
 	private class WeightInfo
 	{
-		public int Weighet;
+		public int Weight;
 		public int ID;
 	}
 }

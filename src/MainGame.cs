@@ -21,7 +21,7 @@ public class MainGame : MonoBehaviour
     List<string> intIds = new List<string>(){"level_up" ,"home",
         "qd_half","tx_half","xrcg_half","restart_half","tx12_half","lhq_half"};
     Dictionary<string, int> startDic;
-    Dictionary<string, int> intervaltDic;
+    Dictionary<string, int> intervalDic;
     private void Awake()
     {
         m_this = this;
@@ -141,7 +141,7 @@ public class MainGame : MonoBehaviour
     void GetAdIntExtraParams()
     {
         startDic = new Dictionary<string, int>();
-        intervaltDic = new Dictionary<string, int>();
+        intervalDic = new Dictionary<string, int>();
         StartCoroutine(StartExtraParams());
         Debug.Log("开始获取插屏信息协程");
     }
@@ -161,14 +161,14 @@ public class MainGame : MonoBehaviour
                     var start = int.Parse(info.Substring(0, 1));
                     var interval = int.Parse(info.Substring(2, 1));
                     startDic.Add(id, start);
-                    intervaltDic.Add(id, interval);
+                    intervalDic.Add(id, interval);
                 }
                 else
                 {
                     // With no setting, the ad starts at level 0 with an interval of 1, so it plays
                     // every level.
                     startDic.Add(id, 0);
-                    intervaltDic.Add(id, 1);
+                    intervalDic.Add(id, 1);
                 }
                 Debug.Log(id + ":" + startDic[id]);
             });
@@ -181,7 +181,7 @@ public class MainGame : MonoBehaviour
         if (intIds.Contains(id) && startDic.ContainsKey(id))
         {
             var start = startDic[id];
-            var interval = intervaltDic[id];
+            var interval = intervalDic[id];
             if (level < start)
             {
                 return false;
@@ -213,11 +213,11 @@ public class MainGame : MonoBehaviour
     /// </summary>
     public void GetHead()
     {
-        StartCoroutine(GetHeadAnys());
+        StartCoroutine(GetHeadAsync());
     }
 
 
-    IEnumerator GetHeadAnys()
+    IEnumerator GetHeadAsync()
     {
         UnityWebRequest webRequest = new UnityWebRequest(WeChatContral.Instance.UserUrl.Value);
         DownloadHandlerTexture downloadTexture = new DownloadHandlerTexture(true);

@@ -19,7 +19,7 @@ public class MainView : UiBase {
         base.OnInit();
         UiObjs["btnSign"].asButton.onClick.Add(OnSigin);
         UiObjs["btnTurntable"].asButton.onClick.Add(OnTurntable);
-        UiObjs["btnWthdraw"].asButton.onClick.Add(OnWthdraw);
+        UiObjs["btnWthdraw"].asButton.onClick.Add(OnWithdraw);
 		UiObjs["btnStart"].asButton.onClick.Add(OnStart);
 		UiObjs["btnOpenMusic"].asButton.onClick.Add(() =>
 		{
@@ -68,7 +68,7 @@ public class MainView : UiBase {
 		UMManager.SendEvent("drawp", Singleton<MyGameInfo>.Instance.currLevel.ToString());
 		UMManager.SendEvent("drawu", Singleton<MyGameInfo>.Instance.currLevel.ToString(), true);
 	}
-	void OnWthdraw(EventContext context)
+	void OnWithdraw(EventContext context)
 	{
 		Singleton<UiManager>.Instance.ShowWind("WithdrawView");
 		UMManager.SendEvent("task_clicku", Singleton<MyGameInfo>.Instance.currLevel.ToString());

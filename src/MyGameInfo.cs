@@ -331,7 +331,7 @@ public class MyGameInfo : Util.Singleton<MyGameInfo>
         }
     }
 
-    public HongBaoConfig GetGradeConfigConfig(int grade)
+    public HongBaoConfig GetGradeConfig(int grade)
     {
         return _eeDataManager.Get<HongBaoConfig>(grade);
     }
@@ -446,7 +446,7 @@ public class MyGameInfo : Util.Singleton<MyGameInfo>
         if (tempGrade != grade)
         {
             grade = tempGrade;
-            gradeConfig = GetGradeConfigConfig(grade);
+            gradeConfig = GetGradeConfig(grade);
         }
     }
 
@@ -1070,7 +1070,7 @@ public class MyGameInfo : Util.Singleton<MyGameInfo>
         }
     }
 
-    public List<T> GetCongigLsit<T>() where T : EERowData
+    public List<T> GetConfigList<T>() where T : EERowData
     {
         return _eeDataManager.GetList<T>();
     }

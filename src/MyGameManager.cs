@@ -24,7 +24,7 @@ public class MyGameManager : Singleton<MyGameManager>
 
     public SpawnPool pool;
 
-    float offet = 2f;
+    float offset = 2f;
     float timePZ = 0.5f;
 
     public byte[] bytes;
@@ -61,7 +61,7 @@ public class MyGameManager : Singleton<MyGameManager>
     public float viewSize = 1.5f;
     public bool canUpdateView;
     bool isStart;
-    public Vector3 openOps;
+    public Vector3 openPos;
 
     public void OnInit()
     {
@@ -288,7 +288,7 @@ public class MyGameManager : Singleton<MyGameManager>
         }
         OnClickTile?.Invoke();
         Sequence sq = DOTween.Sequence();
-        // Sorting by x makes index 0 the left tile. Each tile swings outward by offet, then meets
+        // Sorting by x makes index 0 the left tile. Each tile swings outward by offset, then meets
         // at the midpoint, stopping 0.48 either side of it. For tiles at x 0 and 4, endP.x is 2,
         // so the left path runs through -2, -1 and 1.52, and the right through 6, 5 and 2.48.
         destoryTiles.Sort((x, y) => x.transform.position.x.CompareTo(y.transform.position.x));
@@ -299,13 +299,13 @@ public class MyGameManager : Singleton<MyGameManager>
 
         Vector3 endP = (tileLeft.transform.position + tileRight.transform.position) / 2;
         Vector3[] leftP = {
-            new Vector3(tileLeft.transform.position.x-offet,(tileLeft.transform.position.y+endP.y)/2),
-            new Vector3(tileLeft.transform.position.x-offet/2,endP.y),
+            new Vector3(tileLeft.transform.position.x-offset,(tileLeft.transform.position.y+endP.y)/2),
+            new Vector3(tileLeft.transform.position.x-offset/2,endP.y),
             endP+new Vector3(-0.48f,0)};
 
         Vector3[] rightP = {
-            new Vector3(tileRight.transform.position.x+offet,(tileRight.transform.position.y+endP.y)/2),
-            new Vector3(tileRight.transform.position.x+offet/2,endP.y),
+            new Vector3(tileRight.transform.position.x+offset,(tileRight.transform.position.y+endP.y)/2),
+            new Vector3(tileRight.transform.position.x+offset/2,endP.y),
             endP+new Vector3(0.48f,0)};
 
         sq.Insert(0, tileLeft.transform.parent.DOPath(leftP, timePZ, PathType.CatmullRom, PathMode.Sidescroller2D, 10).SetEase(Ease.OutQuad).OnComplete(() =>
@@ -335,7 +335,7 @@ public class MyGameManager : Singleton<MyGameManager>
             AudioController.Play("clear");
             pool.Despawn(fv, 1.5f);
 
-            openOps = endP;
+            openPos = endP;
             levelControll.UpdateArea();
             ClickStart?.Invoke();
         });
@@ -499,7 +499,7 @@ public class MyGameManager : Singleton<MyGameManager>
     /// <summary>
     /// Reframes the camera only when the midpoint or the length changes.
     /// </summary>
-    public void SetCamareData(Vector2 mid, float l)
+    public void SetCameraData(Vector2 mid, float l)
     {
         if (tileMidPos != mid || tileAreaLong != l)
         {

@@ -11,7 +11,7 @@ public class NewWithdrawData
 {
     private static NewWithdrawData mInstance;
 
-    List<EasyExcelGenerated.NewWithdrawConfig> retConfgig;
+    List<EasyExcelGenerated.NewWithdrawConfig> retConfig;
 
     public static NewWithdrawData instance
     {
@@ -60,14 +60,14 @@ public class NewWithdrawData
     {
         List<EasyExcelGenerated.NewWithdrawConfig> configs = MyGameInfo.Instance.GetNewWDConfig();
 
-        retConfgig = new List<EasyExcelGenerated.NewWithdrawConfig>();
+        retConfig = new List<EasyExcelGenerated.NewWithdrawConfig>();
         for (int i = 0; i < configs.Count; i++)
         {
             if (!IsIDGet(configs[i].id))
             {
-                retConfgig.Add(configs[i]);
+                retConfig.Add(configs[i]);
             }
         }
-        return retConfgig;
+        return retConfig;
     }
 }

@@ -37,7 +37,7 @@ public class ObtainView : FUIFramework.UiBase {
 			Util.Singleton<SDKManager>.Instance.ShowInterstitialAd(id, () => {
 				float golds = Util.Singleton<MyGameInfo>.Instance.GetHongbao();
 				// The bonus is a new GetHongbao value added to Golds, and it replaces the shown
-				// amount, so Refesh animates only the bonus.
+				// amount, so Refresh animates only the bonus.
 				Util.Singleton<MyGameInfo>.Instance.Golds += golds;
                 this.golds = golds;
                 (UiObjs["txtGet"].asTextField).text = this.golds.ToString();
@@ -46,7 +46,7 @@ public class ObtainView : FUIFramework.UiBase {
                 (UiObjs["btnGet"].asButton).visible = true;
                 (UiObjs["txt5"].asTextField).visible = false;
 
-                Refesh();
+                Refresh();
                 isDouble = true;
 
 				Util.Singleton<MyGameInfo>.Instance.haveVideoing = true;
@@ -106,10 +106,10 @@ public class ObtainView : FUIFramework.UiBase {
 
         (UiObjs["n5"].asTextField).visible = false;
 
-		// Golds is credited on every show, before Refesh runs, because Refesh derives the old
+		// Golds is credited on every show, before Refresh runs, because Refresh derives the old
 		// total as Golds minus golds.
 		Util.Singleton<MyGameInfo>.Instance.Golds += golds;
-        Refesh();
+        Refresh();
 
 		AudioController.Play("hongbao");
 		Util.Singleton<MyGameManager>.Instance.OnOpenHongbao();
@@ -132,7 +132,7 @@ public class ObtainView : FUIFramework.UiBase {
         });
     }
 
-    void Refesh() {
+    void Refresh() {
         (UiObjs["groupBig"].asGroup).visible = false;
         (UiObjs["groupMin"].asGroup).visible = true;
 

@@ -42,7 +42,7 @@ public class PocketMoneyView : UiBase
 
         allShareConfigInfo = Util.Singleton<MyGameInfo>.Instance._eeDataManager.GetList<PocketMoneyKey>();
         list.itemRenderer += OnItemRenderer;
-        // Row count is fixed once at init from the config list; UpdatreUI later assumes the list's
+        // Row count is fixed once at init from the config list; UpdateUI later assumes the list's
         // children match that order.
         list.numItems = allShareConfigInfo.Count;
         // The level bar's range is 0–500 levels, which matches the 500 check in OnWD2.
@@ -113,7 +113,7 @@ public class PocketMoneyView : UiBase
                     Util.Singleton<ShareRedSchduleData>.Instance.UpdateWithdrawInfo(info.QuotaId,true);
                     UmengDisMgr.Instance.CountOnPeoples("lhq_tx_get",info.Value.ToString());
                 }
-                UpdatreUI();
+                UpdateUI();
             });
         };
     }
@@ -151,7 +151,7 @@ public class PocketMoneyView : UiBase
             Util.Singleton<ShareRedSchduleData>.Instance.AddVideoNumbers(1);
             // The text is set after AddVideoNumbers so that it shows the new remaining count.
             UiObjs["txtHaveTimes"].asTextField.text = string.Format("今日剩余:({0}/{1})", dm.RemainVideos, dm.MaxVideos);
-            UpdatreUI();
+            UpdateUI();
             UmengDisMgr.Instance.CountOnPeoples("lhq_video", times.ToString());
             UpdatePush();
         });
@@ -167,7 +167,7 @@ public class PocketMoneyView : UiBase
     {
     }
 
-    void UpdatreUI()
+    void UpdateUI()
     {
         int numChildren = list.numChildren;
         for (int i = 0; i < numChildren; i++)

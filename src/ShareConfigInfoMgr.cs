@@ -16,7 +16,7 @@ public class ShareConfigInfoMgr
 
     public static List<PocketMoneyKey> GetInfoList()
     {
-        return Util.Singleton<MyGameInfo>.Instance.GetCongigLsit<PocketMoneyKey>();
+        return Util.Singleton<MyGameInfo>.Instance.GetConfigList<PocketMoneyKey>();
     }
     /// <summary>
     /// 获得增加的进度比

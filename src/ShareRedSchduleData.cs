@@ -35,8 +35,8 @@ public class ShareRedSchduleData : Util.Singleton<ShareRedSchduleData>
     public void InitData()
     {
         EnterGameTime = GameClock.GetGameTime;
-        redSectionConfigs = Util.Singleton<MyGameInfo>.Instance.GetCongigLsit<PocketMoney>();
-        redSchduleConfigs = Util.Singleton<MyGameInfo>.Instance.GetCongigLsit<PocketMoneyKey>();
+        redSectionConfigs = Util.Singleton<MyGameInfo>.Instance.GetConfigList<PocketMoney>();
+        redSchduleConfigs = Util.Singleton<MyGameInfo>.Instance.GetConfigList<PocketMoneyKey>();
 
         Debug.Log("InitData");
         Debug.Log("EnterGameTime:" + EnterGameTime);
@@ -229,10 +229,10 @@ public class ShareRedSchduleData : Util.Singleton<ShareRedSchduleData>
     }
     public float GetNowSchdule(int key)
     {
-        float rsalue;
-        mDicData.Dic_video_schdule.TryGetValue(key, out rsalue);
+        float value;
+        mDicData.Dic_video_schdule.TryGetValue(key, out value);
         // Converts stored percent to a 0..1 fraction: 45 becomes 0.45. An unknown key gives 0.
-        return rsalue * 0.01f;
+        return value * 0.01f;
     }
     public int GetWDTimes(int key)
     {

@@ -62,15 +62,15 @@ public class WinView : UiBase
         Util.Singleton<MyGameInfo>.Instance.playerLevel += 1;
         Util.Singleton<MyGameInfo>.Instance.PigProgress += 10;
         Util.Singleton<MyGameInfo>.Instance.isWining = false;
-        SetClcik(false);
+        SetClick(false);
         var i = 0;
         // This dummy one-second tween acts only as a delay before the buttons become clickable,
         // which prevents an accidental immediate tap.
-        DOTween.To(() => i, x => i = x, 1, 1f).OnComplete(() => { SetClcik(true); });
+        DOTween.To(() => i, x => i = x, 1, 1f).OnComplete(() => { SetClick(true); });
         UmengDisMgr.Instance.CountOnPeoples("page_show", Util.Singleton<MyGameInfo>.Instance.currLevel.ToString());
     }
 
-    void SetClcik(bool b)
+    void SetClick(bool b)
     {
         UiObjs["btnHome"].asButton.touchable = b;
         UiObjs["btnNext"].asButton.touchable = b;

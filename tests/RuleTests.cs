@@ -10,7 +10,7 @@ public class RuleTests
     {
         Play.NewPlayer();
         MyGameInfo info = MyGameInfo.Instance;
-        foreach (HongBaoConfig row in info.GetCongigLsit<HongBaoConfig>())
+        foreach (HongBaoConfig row in info.GetConfigList<HongBaoConfig>())
         {
             foreach (float golds in new[] { row.Section[0], System.Math.Min(row.Section[1] - 0.01f, 5000f) })
             {
@@ -65,7 +65,7 @@ public class RuleTests
     public void LotteryDrawsTheTurntableSlicesByTheirWeights()
     {
         Play.NewPlayer();
-        List<TurntableConfig> rows = MyGameInfo.Instance.GetCongigLsit<TurntableConfig>();
+        List<TurntableConfig> rows = MyGameInfo.Instance.GetConfigList<TurntableConfig>();
         Dictionary<int, int> weights = rows.ToDictionary(r => r.ID, r => r.prob);
         int total = weights.Values.Sum();
         int[] drawn = new int[rows.Count + 1];
@@ -102,7 +102,7 @@ public class RuleTests
     {
         Play.NewPlayer();
         MyGameInfo info = MyGameInfo.Instance;
-        for (int day = 0; day < info.GetCongigLsit<Money12>().Count; day++)
+        for (int day = 0; day < info.GetConfigList<Money12>().Count; day++)
             foreach (string task in new[] { "levelTask", "videoTask", "cashTask", "propTask" })
                 info.GetNewTask(day, task);
         info.OnLineDays = 8;
