@@ -161,11 +161,11 @@ public class BoxView : UiBase
         gCom.GetChild("GroupOpen").asGroup.visible = true;
         gCom.GetChild("txtGold").asTextField.text = "+" + oneD + "元";
 
-        Transform xl = pool.Spawn("effect_choujiangbaoxiang", Vector3.zero, Quaternion.identity);
+        Transform effect = pool.Spawn("effect_choujiangbaoxiang", Vector3.zero, Quaternion.identity);
         GGraph holder = gCom.GetChild("holder").asGraph;
-        GoWrapper wrapper = new GoWrapper(xl.gameObject);
+        GoWrapper wrapper = new GoWrapper(effect.gameObject);
         holder.SetNativeObject(wrapper);
-        effects.Add(xl);
+        effects.Add(effect);
 
         Refresh();
 

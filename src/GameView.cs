@@ -61,29 +61,29 @@ public class GameView : UiBase {
         UiObjs["btn12"].asButton.onClick.Add(On12);
         UiObjs["btnCountTime"].asButton.onClick.Add(OnLimitReward);
         if (!Util.Singleton<MyGameInfo>.Instance.isSHUCAI) {
-            var n = UiObjs["holder1"].asGraph;
-            var n2 = UiObjs["holder2"].asGraph;
-            var n3 = UiObjs["holder3"].asGraph;
+            var holder1 = UiObjs["holder1"].asGraph;
+            var holder2 = UiObjs["holder2"].asGraph;
+            var holder3 = UiObjs["holder3"].asGraph;
             var qp1 = Util.Singleton<MyGameManager>.Instance.pool.Spawn("effect_jinzhu", Vector3.zero, Quaternion.identity);
             var qp2 = Util.Singleton<MyGameManager>.Instance.pool.Spawn("effect_baoxianghongbao", Vector3.zero, Quaternion.identity);
             var qp3 = Util.Singleton<MyGameManager>.Instance.pool.Spawn("effect_baoxiang", Vector3.zero, Quaternion.identity);
             GoWrapper qp1Wrapper = new GoWrapper(qp1.gameObject);
             wrapper2 = new GoWrapper(qp2.gameObject);
             wrapper3 = new GoWrapper(qp3.gameObject);
-            n.SetNativeObject(qp1Wrapper);
-            n2.SetNativeObject(wrapper2);
-            n3.SetNativeObject(wrapper3);
+            holder1.SetNativeObject(qp1Wrapper);
+            holder2.SetNativeObject(wrapper2);
+            holder3.SetNativeObject(wrapper3);
 
-            var n4 = UiObjs["proTime"].asProgress.GetChild("n2").asGraph;
+            var fireHolder = UiObjs["proTime"].asProgress.GetChild("n2").asGraph;
 
             var qp4 = Util.Singleton<MyGameManager>.Instance.pool.Spawn("effect_huo", Vector3.zero, Quaternion.identity);
             wrapper4 = new GoWrapper(qp4.gameObject);
-            n4.SetNativeObject(wrapper4);
+            fireHolder.SetNativeObject(wrapper4);
 
-            var n5 = UiObjs["effetGold"].asGraph;
+            var goldHolder = UiObjs["effetGold"].asGraph;
             var qp5 = Util.Singleton<MyGameManager>.Instance.pool.Spawn("effect_dianji", Vector3.zero, Quaternion.identity);
             wrapperGold = new GoWrapper(qp5.gameObject);
-            n5.SetNativeObject(wrapperGold);
+            goldHolder.SetNativeObject(wrapperGold);
             wrapperGold.visible = false;
         }
         Util.Singleton<MyGameInfo>.Instance.NewWdHint.Subscribe(b => UiObjs["imgHint3"].asImage.visible = b);
@@ -179,7 +179,7 @@ public class GameView : UiBase {
             UiObjs["n62"].asGroup.visible = true;
             UiObjs["btnPause"].asButton.visible = true;
         }
-        SetDate();
+        SetData();
         // In this mode the gold, hint and pig handlers just subscribed above are removed again and
         // the reward entry points are hidden.
         if (Util.Singleton<MyGameInfo>.Instance.isSHUCAI) {
@@ -261,12 +261,12 @@ public class GameView : UiBase {
     }
 
     /// <summary>
-    /// SetDate resets time and stars before the old countdown is killed. The next start click then
+    /// SetData resets time and stars before the old countdown is killed. The next start click then
     /// builds a fresh tween, because tween is null and the time bonus is skipped.
     /// </summary>
     void OnRestart(EventContext context) {
         MyGameManager.Instance.ReStart();
-        SetDate();
+        SetData();
         if (tween != null) {
             tween.Kill();
             tween = null;
@@ -612,7 +612,7 @@ public class GameView : UiBase {
     /// Resets the timer to a full levelTime and 3 stars. The countdown itself only starts on the
     /// next start click.
     /// </summary>
-    void SetDate() {
+    void SetData() {
         currTime = MyGameInfo.Instance.levelTime;
         lastTime = MyGameInfo.Instance.levelTime;
         addTime = MyGameInfo.Instance.addTime;

@@ -122,15 +122,15 @@ public class LevelControll : MonoBehaviour {
             }
         }
         int typeIndex = 0;
-        int dd = 0;
+        int countInPair = 0;
         // Fills two entries per type, cycling through tyepList; an empty tyepList throws here when
         // tiles remain. Example: one reward pair, tyepList [3,5] and 7 tiles give [0,0,3,3,5,5,3]
-        // with dd left at 1.
+        // with countInPair left at 1.
         while (allTypes.Count < allTiles.Count) {
             allTypes.Add(tyepList[typeIndex]);
-            dd++;
-            if (dd == 2) {
-                dd = 0;
+            countInPair++;
+            if (countInPair == 2) {
+                countInPair = 0;
                 typeIndex++;
                 if (typeIndex == tyepList.Count) {
                     typeIndex = 0;
@@ -138,27 +138,27 @@ public class LevelControll : MonoBehaviour {
             }
         }
         allTypes = RandomSortList(allTypes);
-        if (dd != 0) {
-            Debug.LogError("当前瓦片并非2的整数倍，多余" + dd + "个！");
+        if (countInPair != 0) {
+            Debug.LogError("当前瓦片并非2的整数倍，多余" + countInPair + "个！");
         }        
     }
 
     public List<int> SetTierType(List<int> ListT) {//拷贝正对类型的列表
         System.Random rd = new System.Random();
-        List<int> ss = new List<int>();
-        int aa = 0;
+        List<int> result = new List<int>();
+        int blockStart = 0;
         int layerIndex = 0;
         for (int i = 0; i < ListT.Count; i++) {
             // Inserts only within the current layer's block, so each value stays in its layer's
             // run; layerCounts [2,3] shuffles the first two values over slots 0-1 and the next
             // three over 2-4.
-            ss.Insert(rd.Next(aa, ss.Count + 1), ListT[i]);
-            if (ss.Count >= layerCounts[layerIndex] + aa) {
-                aa += layerCounts[layerIndex];
+            result.Insert(rd.Next(blockStart, result.Count + 1), ListT[i]);
+            if (result.Count >= layerCounts[layerIndex] + blockStart) {
+                blockStart += layerCounts[layerIndex];
                 layerIndex++;
             }
         }
-        return ss;
+        return result;
     }
 
     public List<int> RandomSortList(List<int> ListT) {//洗牌
@@ -166,14 +166,14 @@ public class LevelControll : MonoBehaviour {
         List<int> newList = new List<int>();
         // Sorting puts equal types together and the largest values last.
         ListT.Sort((x,y) => x.CompareTo(y));
-        int aa = layers[0].childCount;
+        int topCount = layers[0].childCount;
         for (int i = 0; i < ListT.Count; i++) {//强制替换1层里面的图标
-            // The last four values go into the first aa slots, the children of layer 0, unless the
-            // list is short enough that i <= aa.
-            if (i < ListT.Count - 4 || i <= aa) { //最上层的卡不允许有4个已上的
+            // The last four values go into the first topCount slots, the children of layer 0, unless
+            // the list is short enough that i <= topCount.
+            if (i < ListT.Count - 4 || i <= topCount) { //最上层的卡不允许有4个已上的
                 newList.Insert(random.Next(newList.Count + 1), ListT[i]);
             } else {
-                newList.Insert(random.Next(aa), ListT[i]);
+                newList.Insert(random.Next(topCount), ListT[i]);
             }                
         }
         // Makes the first two bright tiles share a type by swapping, so a reshuffle leaves at
@@ -368,19 +368,19 @@ public class LevelControll : MonoBehaviour {
     IEnumerator CheckCanClick() {
         yield return new WaitForEndOfFrame();
         List<int> typeList = new List<int>();
-        int aa = -1;
-        // aa stays -1 only when no type repeats among bright tiles; types [2,5,2] raise it to 0
-        // and skip the reshuffle.
+        int repeats = -1;
+        // repeats stays -1 only when no type repeats among bright tiles; types [2,5,2] raise it
+        // to 0 and skip the reshuffle.
         for (int i = 0; i < allBrightTiles.Count; i++) {
             if (typeList.Count > 0) {
                 if (typeList.Contains(allBrightTiles[i].type)) {
-                    aa++;
+                    repeats++;
                 }
             }
             typeList.Add(allBrightTiles[i].type);
         }
         // isAllRemove prevents reshuffling an empty board.
-        if (aa == -1 && !isAllRemove) { 
+        if (repeats == -1 && !isAllRemove) { 
             UpdateGame();
         }
     }

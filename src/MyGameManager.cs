@@ -52,7 +52,7 @@ public class MyGameManager : Singleton<MyGameManager>
     /// Guards both OnWining and OnFailing, so only the first outcome of a level is reported.
     /// ResetLevelData and Resurrection clear it.
     /// </summary>
-    bool isWining = false;
+    bool isLevelOver = false;
     Transform loadBG;
     int levelTimes = 0;
     Camera camera;
@@ -118,11 +118,11 @@ public class MyGameManager : Singleton<MyGameManager>
     /// </summary>
     public void OnFailing()
     {
-        if (isWining)
+        if (isLevelOver)
         {
             return;
         }
-        isWining = true;
+        isLevelOver = true;
         TileButton.CanTouch = false;
 
         Debug.Log("Failing");
@@ -137,11 +137,11 @@ public class MyGameManager : Singleton<MyGameManager>
     }
     public void OnWining()
     {
-        if (isWining)
+        if (isLevelOver)
         {
             return;
         }
-        isWining = true;
+        isLevelOver = true;
 
         MyGameInfo.Instance.SetLevelStar(MyGameInfo.Instance.currLevel, currStars);
         MyGameInfo.Instance.keys++;
@@ -199,7 +199,7 @@ public class MyGameManager : Singleton<MyGameManager>
     {
         tiles = new List<TileButton>();
         isWithdrawing = false;
-        isWining = false;
+        isLevelOver = false;
         isStart = true;
         TileButton.CanTouch = true;
         for (int i = 0; i < levelParent.childCount; i++)
@@ -223,7 +223,7 @@ public class MyGameManager : Singleton<MyGameManager>
     }
 
     /// <summary>
-    /// Does not reload the level. It only clears isWining so a later win or fail can be reported
+    /// Does not reload the level. It only clears isLevelOver so a later win or fail can be reported
     /// again.
     /// </summary>
     public void Resurrection()
@@ -232,7 +232,7 @@ public class MyGameManager : Singleton<MyGameManager>
             UiManager.Instance.ShowWind("GameView");
 
         TileButton.CanTouch = true;
-        isWining = false;
+        isLevelOver = false;
     }
 
     public void NextLevel()

@@ -76,8 +76,8 @@ public class PocketMoneyView : UiBase
         // GetNowSchdule counts completed steps for the quota, so subtracting the withdrawals done
         // and multiplying by 100 gives the percent toward the next one: schedule 1.4 with 1
         // withdrawal gives 40.
-        float sb = (Util.Singleton<ShareRedSchduleData>.Instance.GetNowSchdule(info.QuotaId) -times)*100;
-        if (sb >= 100)
+        float percent = (Util.Singleton<ShareRedSchduleData>.Instance.GetNowSchdule(info.QuotaId) -times)*100;
+        if (percent >= 100)
         {
             item.asCom.GetChild("btnWD").asButton.touchable = true;
             item.asCom.GetChild("btnWD").asButton.grayed = false;
@@ -92,7 +92,7 @@ public class PocketMoneyView : UiBase
         // A new handler is added every time the row is rendered.
         item.asCom.GetChild("btnWD").asButton.onClick.Add(AddCallback(info));
         GProgressBar p1 = item.asCom.GetChild("pro").asProgress;
-        p1.TweenValue(sb, 1).OnUpdate((GTweener v) => { p1.GetChild("title11").asTextField.text = string.Format("{0}%", v.value.d.ToString("f3")); });
+        p1.TweenValue(percent, 1).OnUpdate((GTweener v) => { p1.GetChild("title11").asTextField.text = string.Format("{0}%", v.value.d.ToString("f3")); });
     }
 
     private EventCallback1 AddCallback(PocketMoneyKey info)
@@ -175,10 +175,10 @@ public class PocketMoneyView : UiBase
             int times = Util.Singleton<ShareRedSchduleData>.Instance.GetWDTimes(allShareConfigInfo[i].QuotaId);
             PocketMoneyKey info = allShareConfigInfo[i];
             // Same percent formula as in OnItemRenderer, but capped at 100 here.
-            float sb = (Util.Singleton<ShareRedSchduleData>.Instance.GetNowSchdule(info.QuotaId) - times) * 100;
-            if (sb >= 100)
+            float percent = (Util.Singleton<ShareRedSchduleData>.Instance.GetNowSchdule(info.QuotaId) - times) * 100;
+            if (percent >= 100)
             {
-                sb = 100;
+                percent = 100;
                 list.GetChildAt(i).asCom.GetChild("btnWD").asButton.touchable = true;
                 list.GetChildAt(i).asCom.GetChild("btnWD").asButton.grayed = false;
                 // Fires on every refresh while a row is full, not once per tier.
@@ -192,7 +192,7 @@ public class PocketMoneyView : UiBase
             list.GetChildAt(i).asCom.GetChild("txtReward").asTextField.text = string.Format("{0}元", info.Value);
             list.GetChildAt(i).asCom.GetChild("txtReward2").asTextField.text = string.Format("{0}元奖励进度", info.Value);
             GProgressBar p1 = list.GetChildAt(i).asCom.GetChild("pro").asProgress;
-            p1.TweenValue(sb, 1).OnUpdate((GTweener v) => { p1.GetChild("title11").asTextField.text = string.Format("{0}%", v.value.d.ToString("f3")); });
+            p1.TweenValue(percent, 1).OnUpdate((GTweener v) => { p1.GetChild("title11").asTextField.text = string.Format("{0}%", v.value.d.ToString("f3")); });
         }
         
     }
@@ -209,8 +209,8 @@ public class PocketMoneyView : UiBase
                 return;
             }
                 string key = allShareConfigInfo[i].GetMoneyKey[times];
-            float sb = Util.Singleton<ShareRedSchduleData>.Instance.GetNowSchdule(allShareConfigInfo[i].QuotaId)-times;
-            WeChatContral.Instance.PushCoins(0,0,0,key,sb*100,b=> { });
+            float progress = Util.Singleton<ShareRedSchduleData>.Instance.GetNowSchdule(allShareConfigInfo[i].QuotaId)-times;
+            WeChatContral.Instance.PushCoins(0,0,0,key,progress*100,b=> { });
         }
     }
 

@@ -20,17 +20,17 @@ public class ReckonTime : MonoBehaviour {
     /// <summary> 开始计时器</summary>
     void GameInit() {
         mSeconds = 0;
-        int ss = 0;
+        int ticks = 0;
         Observable
             .Interval(TimeSpan.FromSeconds(1))//每一秒响应 
             .Where(_ => RuningTime)//只有在游戏运行时间响应
             .Subscribe(_ => {
-                ss++;
+                ticks++;
                 // One count needs Time.timeScale ticks: at scale 2, every second tick. Each 60
                 // counts reports 60000.
-                if (ss >= Time.timeScale)
+                if (ticks >= Time.timeScale)
                 {
-                    ss = 0;
+                    ticks = 0;
                     mSeconds++;
                     if (mSeconds % 60 == 0)
                     {

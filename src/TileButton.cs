@@ -255,15 +255,15 @@ public class TileButton : MonoBehaviour {
     public void UpdateGrey() {
         // Grey when any higher tile covers it or when two same-layer neighbours press on it; one
         // neighbour alone leaves it bright.
-        int aa = 0;
+        int neighbours = 0;
         for (int i = 0; i < keepTiles.Count; i++) {            
             if (keepTiles[i] != null) {
                 if (keepTiles[i].sortingLayer > sortingLayer) {
                     SetGrey(true);
                     return;
                 }
-                aa++;
-                if (aa >= 2) {
+                neighbours++;
+                if (neighbours >= 2) {
                     SetGrey(true);
                     return;
                 }

@@ -166,16 +166,16 @@ public class TurntableView : UiBase
     /// </summary>
     void SetTargetConfig()
     {
-        Dictionary<int, int> tmp = new Dictionary<int, int>();
+        Dictionary<int, int> weights = new Dictionary<int, int>();
         foreach (var turntableConfig in panConfigs)
         {
-            tmp.Add(turntableConfig.ID, turntableConfig.prob);
+            weights.Add(turntableConfig.ID, turntableConfig.prob);
             if (Util.Singleton<MyGameInfo>.Instance.HaveDebris > 45 && turntableConfig.type == 3)
             {
-                tmp[turntableConfig.ID] = 0;
+                weights[turntableConfig.ID] = 0;
             }
         }
-        var id = Lottery.GetRewardID_Int(tmp);
+        var id = Lottery.GetRewardID_Int(weights);
         // This assumes config IDs start at 1 and match the list order. The same ID also drives the
         // rotation angle in Lucky.
         config = panConfigs[id - 1];

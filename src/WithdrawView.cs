@@ -12,7 +12,7 @@ public class WithdrawView : UiBase
     /// <summary>
     /// Amount of the selected payout tier. It is also the sum CloseTip deducts from Golds.
     /// </summary>
-    private int icon = 100;
+    private int amount = 100;
 
     public override string WinName
     {
@@ -45,9 +45,9 @@ public class WithdrawView : UiBase
         UiObjs["btnWithdraw"].asButton.onClick.Add(OnClick);
         UiObjs["btnProtocol"].asButton.onClick.Add(OnProtocol);
         UiObjs["btnUser"].asButton.onClick.Add(OnUser);
-        UiObjs["btn100"].asButton.onClick.Add(OnButton1_1);
-        UiObjs["btn150"].asButton.onClick.Add(OnButton1_2);
-        UiObjs["btn200"].asButton.onClick.Add(OnButton1_3);
+        UiObjs["btn100"].asButton.onClick.Add(OnSelect100);
+        UiObjs["btn150"].asButton.onClick.Add(OnSelect150);
+        UiObjs["btn200"].asButton.onClick.Add(OnSelect200);
         UiObjs["btnSure"].asButton.onClick.Add(CloseTip);
         UiObjs["btnVideo"].asButton.onClick.Add(ShowVideo);
         WeChatContral.Instance.UserUrl_sprite.Subscribe(v => {
@@ -102,9 +102,9 @@ public class WithdrawView : UiBase
         AdControl.Instance.HideMessageAd();
     }
     /// <summary>
-    /// Tiers are checked in ascending order, so the last claimed tier sets the final icon and c1
-    /// page. With 100 and 150 claimed, icon ends at 200 and c1 at 6. With all three claimed, icon
-    /// stays 200 and the withdraw button is disabled.
+    /// Tiers are checked in ascending order, so the last claimed tier sets the final amount and c1
+    /// page. With 100 and 150 claimed, amount ends at 200 and c1 at 6. With all three claimed,
+    /// amount stays 200 and the withdraw button is disabled.
     /// </summary>
     void CheckItem()
     {
@@ -114,7 +114,7 @@ public class WithdrawView : UiBase
             UiObjs["btn100"].asButton.grayed = true;
             UiObjs["txt100"].asTextField.grayed = true;
             UiCtrls["c1"].selectedIndex = 5;
-            OnButton1_2();
+            OnSelect150();
         }
         if (MyGameInfo.Instance.IsWD150 != 0)
         {
@@ -122,7 +122,7 @@ public class WithdrawView : UiBase
             UiObjs["btn150"].asButton.grayed = true;
             UiObjs["txt150"].asTextField.grayed = true;
             UiCtrls["c1"].selectedIndex = 6;
-            OnButton1_3();
+            OnSelect200();
         }
         if (MyGameInfo.Instance.IsWD200 != 0)
         {
@@ -180,24 +180,24 @@ public class WithdrawView : UiBase
     {
         if (this.UiCtrls["c1"].selectedIndex == 3)
         {
-            icon = 3000;
+            amount = 3000;
         }
         else
         {
-            icon = 0;
+            amount = 0;
         }
     }
-    private void OnButton1_1()
+    private void OnSelect100()
     {
-        icon = 100;
+        amount = 100;
     }
-    private void OnButton1_2()
+    private void OnSelect150()
     {
-        icon = 150;
+        amount = 150;
     }
-    private void OnButton1_3()
+    private void OnSelect200()
     {
-        icon = 200;
+        amount = 200;
     }
     /// <summary>
     /// 条件1
@@ -294,7 +294,7 @@ public class WithdrawView : UiBase
     void GetHistory()
     {
         //获取提现记录andriod
-        WeChat_AndroidHelps.Callback revokeCallback2 = delegate (string historyMessage)
+        WeChat_AndroidHelps.Callback historyCallback = delegate (string historyMessage)
         {
             // A null or empty reply stores nothing and leaves the list unchanged.
             if (historyMessage == null || historyMessage.Length < 1)
@@ -316,12 +316,12 @@ public class WithdrawView : UiBase
         };
 
         //获取提现记录失败
-        WeChat_AndroidHelps.Callback revokeCallbackFail2 = delegate (string historyMessage)
+        WeChat_AndroidHelps.Callback historyFailCallback = delegate (string historyMessage)
         {
             Debug.Log("获取提现记录失败：" + historyMessage);
         };
 
-        WeChatContral.Instance.WithdrawHistory(revokeCallback2, revokeCallbackFail2);
+        WeChatContral.Instance.WithdrawHistory(historyCallback, historyFailCallback);
     }
     void UpdateList()
     {
@@ -356,18 +356,18 @@ public class WithdrawView : UiBase
         UiObjs["btnWithdraw"].asButton.touchable = false;
         // Balance is checked before tier order, so a short balance reports "余额不足" even when an
         // earlier tier is still unclaimed.
-        if (MyGameInfo.Instance.Golds < icon)
+        if (MyGameInfo.Instance.Golds < amount)
         {
             ShowHint("余额不足，继续通关，赚取红包！");
             return;
         }
 
-        if (icon == 100 && MyGameInfo.Instance.IsWD100 == 0)
+        if (amount == 100 && MyGameInfo.Instance.IsWD100 == 0)
         {
             ShowTip();
             UMManager.SendEvent("over_cash100", true);
         }
-        if (icon == 150 && MyGameInfo.Instance.IsWD150 == 0)
+        if (amount == 150 && MyGameInfo.Instance.IsWD150 == 0)
         {
             UMManager.SendEvent("over_cash150", true);
             // Tiers must be claimed in order: 150 needs 100 claimed, and 200 needs 150 claimed.
@@ -380,7 +380,7 @@ public class WithdrawView : UiBase
                 ShowTip();
             }
         }
-        if (icon == 200 && MyGameInfo.Instance.IsWD200 == 0)
+        if (amount == 200 && MyGameInfo.Instance.IsWD200 == 0)
         {
             if (MyGameInfo.Instance.IsWD150 == 0)
             {
@@ -407,7 +407,7 @@ public class WithdrawView : UiBase
             // player confirms with btnSure.
             SetWD();
             UMManager.SendEvent("cash_qq", true);
-            UMManager.SendEvent("cash"+ icon + "_suc" , true);
+            UMManager.SendEvent("cash"+ amount + "_suc" , true);
             return;
         }
         else
@@ -421,15 +421,16 @@ public class WithdrawView : UiBase
     void CloseTip()
     {
         UiCtrls["c2"].selectedIndex = 0;
-        // Deduct before CheckItem, because CheckItem moves icon on to the next unclaimed tier. For
-        // example, claiming 100 with Golds 120.5 leaves 20.5, and only then does icon become 150.
-        MyGameInfo.Instance.Golds -= icon;
+        // Deduct before CheckItem, because CheckItem moves amount on to the next unclaimed tier.
+        // For example, claiming 100 with Golds 120.5 leaves 20.5, and only then does amount become
+        // 150.
+        MyGameInfo.Instance.Golds -= amount;
         CheckItem();
     }
     void ShowVideo()
     {
-        UMManager.SendEvent("cash" + icon + "_signin", MyGameInfo.Instance.LoginNum.ToString(), true);
-        UMManager.SendEvent("cash" + icon + "_click" , true);
+        UMManager.SendEvent("cash" + amount + "_signin", MyGameInfo.Instance.LoginNum.ToString(), true);
+        UMManager.SendEvent("cash" + amount + "_click" , true);
         // After the video, ShowTip runs again. It grants only if LoginNum now reaches loginDaysWD,
         // because TodayVideos does not count toward that check.
         AdControl.Instance.ShowRwAd("hundred_twenty_video", delegate () { 
@@ -438,18 +439,18 @@ public class WithdrawView : UiBase
             MyGameInfo.Instance.currHongbao = 0.01f;
             MyGameInfo.Instance.currHongbaoType = 3;
             UiManager.Instance.ShowWind("ObtainView");
-            UMManager.SendEvent("cash" + icon + "_get" , MyGameInfo.Instance.TodayVideos.ToString(), false);
+            UMManager.SendEvent("cash" + amount + "_get" , MyGameInfo.Instance.TodayVideos.ToString(), false);
         }, null, null);
     }
     void SetWD()
     {
-        if (icon == 100) {
+        if (amount == 100) {
             MyGameInfo.Instance.IsWD100 = 1;
         }
-        if (icon == 150) {
+        if (amount == 150) {
             MyGameInfo.Instance.IsWD150 = 1;
         }
-        if (icon == 200) {
+        if (amount == 200) {
             MyGameInfo.Instance.IsWD200 = 1;
         }
     }
