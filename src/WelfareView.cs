@@ -44,7 +44,7 @@ public class WelfareView : UiBase
         newMenConfigs = Util.Singleton<MyGameInfo>.Instance.newMenConfigs;
         listDay.numItems = newMenConfigs.Count;
         // The four task rows correspond by index to taskStrs: level, video, spin and cash.
-        listTask.numItems = 4;
+        listTask.numItems = taskStrs.Length;
         // The bar max is 120 and values are NewWDPro * 10, so a full bar means 12 yuan, the same
         // threshold OnGetCash checks. For example, 3.5 yuan shows as 35.
         pro.max = 120;
@@ -189,7 +189,7 @@ public class WelfareView : UiBase
             // The red dot is cleared first and set again below only if some task in this day is
             // complete but unclaimed.
             listDay.GetChildAt(index).asButton.GetChild("red").asGraph.visible = false;
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < taskStrs.Length; i++)
             {
                 listTask.GetChildAt(i).asCom.GetChild("btnGet").asButton.visible = false;
                 listTask.GetChildAt(i).asCom.GetChild("title").asTextField.visible = false;
