@@ -118,7 +118,7 @@ public class GameView : UiBase {
         UiObjs["txtHint"].asTextField.text = Util.Singleton<MyGameInfo>.Instance.HintNum.ToString();
         UiObjs["txtUpdate"].asTextField.text = Util.Singleton<MyGameInfo>.Instance.UpdateNum.ToString();
 
-        (UiObjs["btnPig"].asButton.GetChild("text").asTextField).text = Util.Singleton<MyGameInfo>.Instance.PigProgress + "%";
+        UiObjs["btnPig"].asButton.GetChild("text").asTextField.text = Util.Singleton<MyGameInfo>.Instance.PigProgress + "%";
         UiObjs["btnWithdraw"].asButton.visible = true;
         UiObjs["WDHint"].asImage.visible = true;
         UiObjs["groupHit"].asGroup.visible = false;
@@ -362,7 +362,7 @@ public class GameView : UiBase {
             UiObjs["btnSure2"].asButton.visible = false;
             UiObjs["btnDoubule"].asButton.visible = false;
             UiObjs["btnGet"].asButton.visible = true;
-            (UiObjs["txtReward"].asTextField).text = string.Format("+{0}元", reward.ToString("f2"));
+            UiObjs["txtReward"].asTextField.text = string.Format("+{0}元", reward.ToString("f2"));
             UmengDisMgr.Instance.CountOnNumber("click_icon_double", Util.Singleton<MyGameInfo>.Instance.currLevel.ToString());
         },null);
     }
@@ -395,7 +395,7 @@ public class GameView : UiBase {
             UiObjs["btnGet"].asButton.visible = false;
             UiObjs["btnDoubule"].asButton.visible = true;
             UiObjs["groupRed"].asGroup.visible = true;
-            (UiObjs["txtReward"].asTextField).text = string.Format("+{0}元", reward.ToString("f2"));
+            UiObjs["txtReward"].asTextField.text = string.Format("+{0}元", reward.ToString("f2"));
             // The confirm button only shows after one second, so the double option is seen first.
             Observable.Timer(TimeSpan.FromSeconds(1)).Subscribe(_ => {
                 UiObjs["btnSure2"].asButton.visible = true;
@@ -537,7 +537,7 @@ public class GameView : UiBase {
     void Instance_OnClickTile() {
         if (Util.Singleton<MyGameInfo>.Instance.playerLevel == 1 && isGuide) {
             GRoot.inst.AddChild(hintLayer);
-            (hintLayer.GetChild("text").asTextField).text = "点击了错误的方块？试一试撤销工具吧！它可以取消一次点击。";
+            hintLayer.GetChild("text").asTextField.text = "点击了错误的方块？试一试撤销工具吧！它可以取消一次点击。";
             var rect = UiObjs["btnBackOne"].TransformRect(new Rect(0, 0, UiObjs["btnBackOne"].width, UiObjs["btnBackOne"].height), hintLayer);
             ShowGuide(rect);
         }
@@ -582,7 +582,7 @@ public class GameView : UiBase {
         TileButton.CanTouch = true;
     }
     void Instance_UpdataPig() {
-        (UiObjs["btnPig"].asButton.GetChild("text").asTextField).text = Util.Singleton<MyGameInfo>.Instance.PigProgress + "%";
+        UiObjs["btnPig"].asButton.GetChild("text").asTextField.text = Util.Singleton<MyGameInfo>.Instance.PigProgress + "%";
         if (Util.Singleton<MyGameInfo>.Instance.PigProgress >= 80) {
             UiTions["t0"].Play();
         }

@@ -85,7 +85,7 @@ public class MoneyBoxView : UiBase {
 	}
 	void SetButtonNum(int n)
 	{
-		(UiObjs["btnVideo"].asButton.GetChild("loderNum").asLoader).url = UIPackage.GetItemURL("MainPanel", n + "_3");
+		UiObjs["btnVideo"].asButton.GetChild("loderNum").asLoader.url = UIPackage.GetItemURL("MainPanel", n + "_3");
 	}
 	protected override void OnShown()
 	{

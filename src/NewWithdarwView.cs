@@ -26,9 +26,9 @@ public class NewWithdarwView : FUIFramework.UiBase {
     protected override void OnInit() {
         base.OnInit();
 
-        (UiObjs["btnClose"].asButton).onClick.Add(OnClose);
-        (UiObjs["btnWD"].asButton).onClick.Add(OnWD);
-        (UiObjs["btnVideo"].asButton).onClick.Add(OnVideo);
+        UiObjs["btnClose"].asButton.onClick.Add(OnClose);
+        UiObjs["btnWD"].asButton.onClick.Add(OnWD);
+        UiObjs["btnVideo"].asButton.onClick.Add(OnVideo);
 
         list = UiObjs["list"].asList;
         list.itemRenderer = OnItemRenderer;
@@ -37,11 +37,11 @@ public class NewWithdarwView : FUIFramework.UiBase {
     protected override void OnShown() {
         base.OnShown();
 
-        (UiObjs["groupWD"].asGroup).visible = false;
+        UiObjs["groupWD"].asGroup.visible = false;
 
         UpdateList();
 
-        (UiObjs["txtHave"].asTextField).text = string.Format("可提现[color=#FF0000]{0}[/color]元", NewWithdrawData.instance.HaveGold.ToString("f2"));
+        UiObjs["txtHave"].asTextField.text = string.Format("可提现[color=#FF0000]{0}[/color]元", NewWithdrawData.instance.HaveGold.ToString("f2"));
 
         UiCtrls["c1"].selectedIndex = 1;
 
@@ -60,8 +60,8 @@ public class NewWithdarwView : FUIFramework.UiBase {
 
     void OnItemRenderer(int index, GObject item) {
         NewWithdrawConfig c = configs[index];
-        (item.asCom.GetChild("txtLevel").asTextField).text = string.Format("通关{0}关", c.condition);
-        (item.asCom.GetChild("txtCash").asTextField).text = string.Format("{0}元", c.rmb);
+        item.asCom.GetChild("txtLevel").asTextField.text = string.Format("通关{0}关", c.condition);
+        item.asCom.GetChild("txtCash").asTextField.text = string.Format("{0}元", c.rmb);
 
         // Rewards above 0.5 get the big envelope art; exactly 0.5 or less gets the small one.
         if (c.rmb > 0.5f) {
@@ -74,7 +74,7 @@ public class NewWithdarwView : FUIFramework.UiBase {
 		// is 11 or more.
 		if (Util.Singleton<MyGameInfo>.Instance.currLevel > c.condition) {
             ShowGet(true, item);
-            (item.asCom.GetChild("btnGet").asButton).onClick.Add(OnGet);
+            item.asCom.GetChild("btnGet").asButton.onClick.Add(OnGet);
             UmengDisMgr.Instance.CountOnPeoples("xrcg_arrive", string.Format("通{0}关,{1}元", c.condition, c.rmb));
         } else {
             ShowGet(false, item);
@@ -101,7 +101,7 @@ public class NewWithdarwView : FUIFramework.UiBase {
             }
             NewWithdrawData.instance.HaveGold += configs[index].rmb;
             NewWithdrawData.instance.SetIdGet(configs[index].id);
-            (UiObjs["txtHave"].asTextField).text = string.Format("可提现[color=#FF0000]{0}[/color]元", NewWithdrawData.instance.HaveGold.ToString("f2"));
+            UiObjs["txtHave"].asTextField.text = string.Format("可提现[color=#FF0000]{0}[/color]元", NewWithdrawData.instance.HaveGold.ToString("f2"));
 
             sender.parent.GetChild("btnGet").asButton.visible = false;
             sender.parent.GetChild("btnHaveGet").asButton.visible = true;
@@ -122,22 +122,22 @@ public class NewWithdarwView : FUIFramework.UiBase {
             // return it to page 1.
             UiCtrls["c1"].selectedIndex = 0;
 
-            (UiObjs["txtNeed"].asTextField).text = string.Format("累计观看视频{0}个", configs[index].video);
-			(UiObjs["txtCurr"].asTextField).text = string.Format("当前进度{0}/{1}个", Util.Singleton<MyGameInfo>.Instance.AllVideo, configs[index].video);
+            UiObjs["txtNeed"].asTextField.text = string.Format("累计观看视频{0}个", configs[index].video);
+			UiObjs["txtCurr"].asTextField.text = string.Format("当前进度{0}/{1}个", Util.Singleton<MyGameInfo>.Instance.AllVideo, configs[index].video);
 
             UmengDisMgr.Instance.CountOnPeoples("xrcg_no_arrive", string.Format("通{0}关,{1}元", configs[index].condition, configs[index].rmb));
         }
     }
 
     void ShowGet(bool b, GObject item) {
-        (item.asCom.GetChild("btnHaveGet").asButton).visible = false;
-        (item.asCom.GetChild("btnGet").asButton).visible = true;
+        item.asCom.GetChild("btnHaveGet").asButton.visible = false;
+        item.asCom.GetChild("btnGet").asButton.visible = true;
         if (b) {
-            (item.asCom.GetChild("btnGet").asButton).grayed = false;
-            (item.asCom.GetChild("btnGet").asButton).touchable = true;
+            item.asCom.GetChild("btnGet").asButton.grayed = false;
+            item.asCom.GetChild("btnGet").asButton.touchable = true;
         } else {
-            (item.asCom.GetChild("btnGet").asButton).grayed = true;
-            (item.asCom.GetChild("btnGet").asButton).touchable = false;
+            item.asCom.GetChild("btnGet").asButton.grayed = true;
+            item.asCom.GetChild("btnGet").asButton.touchable = false;
         }
     }
 
@@ -152,19 +152,19 @@ public class NewWithdarwView : FUIFramework.UiBase {
 		// The callback reads AllVideo after the video, so the count has to be raised before this
 		// runs for the claim to unlock on time.
 		Util.Singleton<SDKManager>.Instance.ShowVideo("xcrg_video", () => {
-            (UiObjs["txtCurr"].asTextField).text = string.Format("当前进度{0}/{1}个", Util.Singleton<MyGameInfo>.Instance.AllVideo, configs[openIndex].video);
+            UiObjs["txtCurr"].asTextField.text = string.Format("当前进度{0}/{1}个", Util.Singleton<MyGameInfo>.Instance.AllVideo, configs[openIndex].video);
 			if (Util.Singleton<MyGameInfo>.Instance.AllVideo >= configs[openIndex].video) {
                 if (NewWithdrawData.instance.HaveGold == 0) {
                     ShowWDHint();
                 }
                 NewWithdrawData.instance.HaveGold += configs[openIndex].rmb;
                 NewWithdrawData.instance.SetIdGet(configs[openIndex].id);
-                (UiObjs["txtHave"].asTextField).text = string.Format("可提现[color=#FF0000]{0}[/color]元", NewWithdrawData.instance.HaveGold.ToString("f2"));
+                UiObjs["txtHave"].asTextField.text = string.Format("可提现[color=#FF0000]{0}[/color]元", NewWithdrawData.instance.HaveGold.ToString("f2"));
 
                 // Assumes the list child at openIndex is still the item for that config.
                 GObject item = list.GetChildAt(openIndex);
-                (item.asCom.GetChild("btnGet").asButton).visible = false;
-                (item.asCom.GetChild("btnHaveGet").asButton).visible = true;
+                item.asCom.GetChild("btnGet").asButton.visible = false;
+                item.asCom.GetChild("btnHaveGet").asButton.visible = true;
 
                 UiCtrls["c1"].selectedIndex = 1;
                 FGUIUtil.ShowTip("领取成功！");
@@ -184,25 +184,25 @@ public class NewWithdarwView : FUIFramework.UiBase {
     }
 
     void ShowWDHint() {
-        (UiObjs["groupWD"].asGroup).visible = true;
+        UiObjs["groupWD"].asGroup.visible = true;
         UiTions["t0"].Play();
     }
     void HideWD() {
-        (UiObjs["groupWD"].asGroup).visible = false;
+        UiObjs["groupWD"].asGroup.visible = false;
         UiTions["t0"].Stop();
     }
 
     void OnWD(EventContext context) {
         UmengDisMgr.Instance.CountOnNumber("xrcg_tx_click", NewWithdrawData.instance.HaveGold.ToString());
 
-        (UiObjs["btnWD"].asButton).touchable = false;
+        UiObjs["btnWD"].asButton.touchable = false;
 
         HideWD();
 
         // 0.3 is the fixed amount of a single withdrawal.
         if (NewWithdrawData.instance.HaveGold < 0.3f) {
             FGUIUtil.ShowTip("提现金额不足！");
-            (UiObjs["btnWD"].asButton).touchable = true;
+            UiObjs["btnWD"].asButton.touchable = true;
 			return;
         }
 
@@ -216,16 +216,16 @@ public class NewWithdarwView : FUIFramework.UiBase {
 					Util.Singleton<MyGameInfo>.Instance.TodayWD = 1;
 					Util.Singleton<MyGameInfo>.Instance.HaveWDTimes += 1;
                     NewWithdrawData.instance.HaveGold -= 0.3f;
-                    (UiObjs["txtHave"].asTextField).text = string.Format("可提现[color=#FF0000]{0}[/color]元", NewWithdrawData.instance.HaveGold.ToString("f2"));
+                    UiObjs["txtHave"].asTextField.text = string.Format("可提现[color=#FF0000]{0}[/color]元", NewWithdrawData.instance.HaveGold.ToString("f2"));
                     FGUIUtil.ShowTip("提现请求已提交,请留意微信信息！");
                 }
                 // The button comes back only with the wallet's answer, so no second request goes
                 // out while this one is pending.
-                (UiObjs["btnWD"].asButton).touchable = true;
+                UiObjs["btnWD"].asButton.touchable = true;
             });
         } else {
             FGUIUtil.ShowTip("今日已完成提现,请明日再来！");
-            (UiObjs["btnWD"].asButton).touchable = true;
+            UiObjs["btnWD"].asButton.touchable = true;
         }
     }
 

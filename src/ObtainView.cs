@@ -16,9 +16,9 @@ public class ObtainView : FUIFramework.UiBase {
     {
         base.OnInit();
 
-        (UiObjs["btnClose"].asButton).onClick.Add(OnClose);
-        (UiObjs["btnDouble"].asButton).onClick.Add(OnDouble);
-        (UiObjs["btnGet"].asButton).onClick.Add(OnGet);
+        UiObjs["btnClose"].asButton.onClick.Add(OnClose);
+        UiObjs["btnDouble"].asButton.onClick.Add(OnDouble);
+        UiObjs["btnGet"].asButton.onClick.Add(OnGet);
     }
 
     void OnGet(EventContext context) {
@@ -35,16 +35,15 @@ public class ObtainView : FUIFramework.UiBase {
         if (id.Length > 0) {
 			UmengDisMgr.Instance.CountOnPeoples("level_hb_more_click", Util.Singleton<MyGameInfo>.Instance.currLevel.ToString());
 			Util.Singleton<SDKManager>.Instance.ShowInterstitialAd(id, () => {
-				float golds = Util.Singleton<MyGameInfo>.Instance.GetHongbao();
+				golds = Util.Singleton<MyGameInfo>.Instance.GetHongbao();
 				// The bonus is a new GetHongbao value added to Golds, and it replaces the shown
 				// amount, so Refresh animates only the bonus.
 				Util.Singleton<MyGameInfo>.Instance.Golds += golds;
-                this.golds = golds;
-                (UiObjs["txtGet"].asTextField).text = this.golds.ToString();
+                UiObjs["txtGet"].asTextField.text = golds.ToString();
 
-                (UiObjs["btnDouble"].asButton).visible = false;
-                (UiObjs["btnGet"].asButton).visible = true;
-                (UiObjs["txt5"].asTextField).visible = false;
+                UiObjs["btnDouble"].asButton.visible = false;
+                UiObjs["btnGet"].asButton.visible = true;
+                UiObjs["txt5"].asTextField.visible = false;
 
                 Refresh();
                 isDouble = true;
@@ -89,22 +88,22 @@ public class ObtainView : FUIFramework.UiBase {
 
 		golds = Util.Singleton<MyGameInfo>.Instance.currHongbao;
 
-        (UiObjs["btnClose"].asButton).visible = false;
+        UiObjs["btnClose"].asButton.visible = false;
 		// Bonus is offered only for type 1 once the first envelope has been seen; otherwise the
 		// plain collect button and close button show at once.
 		if (Util.Singleton<MyGameInfo>.Instance.currHongbaoType != 1 || Util.Singleton<MyGameInfo>.Instance.haveNewHongbao == 0) {
-            (UiObjs["btnDouble"].asButton).visible = false;
-            (UiObjs["btnGet"].asButton).visible = true;
-            (UiObjs["btnClose"].asButton).visible = true;
-            (UiObjs["txt5"].asTextField).visible = false;
+            UiObjs["btnDouble"].asButton.visible = false;
+            UiObjs["btnGet"].asButton.visible = true;
+            UiObjs["btnClose"].asButton.visible = true;
+            UiObjs["txt5"].asTextField.visible = false;
         } else {
-			(UiObjs["btnDouble"].asButton).visible = true;
-			(UiObjs["btnGet"].asButton).visible = false;
-			(UiObjs["txt5"].asTextField).visible = true;
+			UiObjs["btnDouble"].asButton.visible = true;
+			UiObjs["btnGet"].asButton.visible = false;
+			UiObjs["txt5"].asTextField.visible = true;
             CountDown();
         }
 
-        (UiObjs["n5"].asTextField).visible = false;
+        UiObjs["n5"].asTextField.visible = false;
 
 		// Golds is credited on every show, before Refresh runs, because Refresh derives the old
 		// total as Golds minus golds.
@@ -128,13 +127,13 @@ public class ObtainView : FUIFramework.UiBase {
             UiObjs["txtTime"].text = time.ToString();
         }).OnComplete(() => {
             UiObjs["txtTime"].text = "";
-            (UiObjs["btnClose"].asButton).visible = true;
+            UiObjs["btnClose"].asButton.visible = true;
         });
     }
 
     void Refresh() {
-        (UiObjs["groupBig"].asGroup).visible = false;
-        (UiObjs["groupMin"].asGroup).visible = true;
+        UiObjs["groupBig"].asGroup.visible = false;
+        UiObjs["groupMin"].asGroup.visible = true;
 
         float cur = 0;
         DOTween.To(() => {
@@ -142,7 +141,7 @@ public class ObtainView : FUIFramework.UiBase {
         }, (x) => {
             cur = x;
         }, golds, 0.5f).OnUpdate(() => {
-            (UiObjs["txtGet2"] as GTextField).text = cur.ToString("F2") + "元已存入";
+            UiObjs["txtGet2"].asTextField.text = cur.ToString("F2") + "元已存入";
         });
 
 		// Example: Golds 5.00 after a 1.20 credit animates the total from 3.80 to 5.00.
@@ -152,7 +151,7 @@ public class ObtainView : FUIFramework.UiBase {
         }, (x) => {
             cur2 = x;
 		}, Util.Singleton<MyGameInfo>.Instance.Golds, 0.5f).OnUpdate(() => {
-            (UiObjs["txtHaveGold2"] as GTextField).text = cur2.ToString("F2") + "元";
+            UiObjs["txtHaveGold2"].asTextField.text = cur2.ToString("F2") + "元";
         });
     }
 
