@@ -338,15 +338,15 @@ public class LevelControll : MonoBehaviour {
         float maxX = 0; float minX = 0; float maxY = 0; float minY = 0;
         allBrightTiles.Clear();
         for (int i = 0; i < allTiles.Count; i++) {
-            Vector2 tile = allTiles[i].transform.position;
-            if (tile.x >= maxX)
-                maxX = tile.x;
-            if (tile.x < minX)
-                minX = tile.x;
-            if (tile.y >= maxY)
-                maxY = tile.y;
-            if (tile.y < minY)
-                minY = tile.y;
+            Vector2 tilePos = allTiles[i].transform.position;
+            if (tilePos.x >= maxX)
+                maxX = tilePos.x;
+            if (tilePos.x < minX)
+                minX = tilePos.x;
+            if (tilePos.y >= maxY)
+                maxY = tilePos.y;
+            if (tilePos.y < minY)
+                minY = tilePos.y;
             if (!allTiles[i].isGray)
                 allBrightTiles.Add(allTiles[i]);
         }

@@ -155,10 +155,10 @@ public class ShareRedSchduleData : Util.Singleton<ShareRedSchduleData>
     }
     public bool IsWithdrawed(int key)
     {
-        bool flag;
+        bool isWithdrawed;
         // A key that is not present gives false.
-        mCommonData.MDaydata.Dic_index_isWithdraw.TryGetValue(key, out flag);
-        return flag;
+        mCommonData.MDaydata.Dic_index_isWithdraw.TryGetValue(key, out isWithdrawed);
+        return isWithdrawed;
     }
 
 
