@@ -97,13 +97,14 @@ public class GameClock : MonoBehaviour
 
     static void RunGame()
     {
-        millisecond = mServerTime.Millisecond;
-        second = mServerTime.Second;
-        minute = mServerTime.Minute;
-        hour = mServerTime.Hour;
-        day = mServerTime.Day;
-        month = mServerTime.Month;
-        year = mServerTime.Year;
+        System.DateTime mCurrenTime = mServerTime;
+        millisecond = mCurrenTime.Millisecond;
+        second = mCurrenTime.Second;
+        minute = mCurrenTime.Minute;
+        hour = mCurrenTime.Hour;
+        day = mCurrenTime.Day;
+        month = mCurrenTime.Month;
+        year = mCurrenTime.Year;
         while (true)
         {
             Thread.Sleep(1000);
