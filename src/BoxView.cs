@@ -248,7 +248,7 @@ public class BoxView : UiBase
 
             // Killing without completing skips OnComplete, so the skip button stays hidden while
             // keys remain.
-            tween.Kill(false);
+            tween?.Kill(false);
             HideItemVideo();
             Refresh();
             // Opens the box whose click started the video, spending one of the new keys.

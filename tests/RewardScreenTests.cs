@@ -169,6 +169,21 @@ public class RewardScreenTests
     }
 
     [Fact]
+    public void BoxViewShownWithNoKeysOpensTheTappedBoxAfterTheVideo()
+    {
+        Play.NewPlayer();
+        Play.Click("btnClose");
+        Info.keys = 0;
+        UiManager.Instance.ShowWind("BoxView");
+        Play.Click("listBox/3");
+        Assert.True(Board.Item("BoxView", "listBox", 3, "GroupOpen").visible);
+        Assert.Equal(2, Info.keys);
+        Assert.True(Play.Get("BoxView", "key1").visible && Play.Get("BoxView", "key2").visible && !Play.Get("BoxView", "key3").visible);
+        Assert.Matches(@"^\+[0-9.]+元$", Board.Item("BoxView", "listBox", 3, "txtGold").text);
+        Play.NoErrors();
+    }
+
+    [Fact]
     public void LevelsViewShowsStarsAndOpensOnlyReachedLevels()
     {
         Board.TakeFirstPacket();
